@@ -165,7 +165,10 @@ namespace Agilent.SS.Framework
         Vxt2,
         Vxg,
         Exf,
-        Other
+        Other,
+        Vsg,
+        Dsp,
+        None
     }
 
     public enum HdRfOutputPortType

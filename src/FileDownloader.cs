@@ -6,11 +6,6 @@ using System.Globalization;
 
 namespace Agilent.SS.Framework
 {
-	/// <summary>
-	/// Returning false from a handler signals that the download should stop.
-	/// </summary>
-	public delegate bool DownloadProgressReportHandler(object sender, DownloadProgressReportEventArgs progressInfo);
-
 	public class DownloadProgressReportEventArgs : EventArgs
 	{
 		public readonly double percentage;

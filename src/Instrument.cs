@@ -816,7 +816,7 @@ namespace Agilent.SS.Framework
         protected static bool IsEsgPsg(InstrumentModelNumber modelNumber)
         {
             // Unknown counts as ESG/PSG, so an unidentified model takes that path.
-            return modelNumber == InstrumentModelNumber.Unknown
+            return modelNumber == InstrumentModelNumber.NA
                    || modelNumber == InstrumentModelNumber.E8267D;
         }
 

@@ -1202,19 +1202,19 @@ namespace Agilent.SS.Framework
         /// </summary>
         public static IEnumerable<AlcBandwidth> GetValidAlcBandwidthValues(InstrumentModelNumber modelNumber)
         {
-            var vaid = new AlcBandwidth[] { AlcBandwidth.Auto };
+            var vaid = new AlcBandwidth[] { AlcBandwidth.BwAuto };
 
             if (modelNumber == InstrumentModelNumber.N5182B)
             {
-                vaid = new AlcBandwidth[] { AlcBandwidth.Auto, AlcBandwidth.Bw200Hz, AlcBandwidth.Bw2kHz, AlcBandwidth.Bw20kHz };
+                vaid = new AlcBandwidth[] { AlcBandwidth.BwAuto, AlcBandwidth.Bw200Hz, AlcBandwidth.Bw2kHz, AlcBandwidth.Bw20kHz };
             }
             else if (modelNumber == InstrumentModelNumber.E4438C)
             {
-                vaid = new AlcBandwidth[] { AlcBandwidth.Auto, AlcBandwidth.Bw100Hz, AlcBandwidth.Bw1kHz, AlcBandwidth.Bw10kHz };
+                vaid = new AlcBandwidth[] { AlcBandwidth.BwAuto, AlcBandwidth.Bw100Hz, AlcBandwidth.Bw1kHz, AlcBandwidth.Bw10kHz };
             }
             else if (modelNumber == InstrumentModelNumber.E8267D)
             {
-                vaid = new AlcBandwidth[] { AlcBandwidth.Auto, AlcBandwidth.Bw100Hz, AlcBandwidth.Bw1kHz, AlcBandwidth.Bw10kHz, AlcBandwidth.Bw100kHz };
+                vaid = new AlcBandwidth[] { AlcBandwidth.BwAuto, AlcBandwidth.Bw100Hz, AlcBandwidth.Bw1kHz, AlcBandwidth.Bw10kHz, AlcBandwidth.Bw100kHz };
             }
             else if (modelNumber == InstrumentModelNumber.M9383B)
             {

@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Xml.Serialization;
 using System.Linq;
 
-using Agilent.SS.Framework.Common;
 using Agilent.Cdf.Api.ApplicationFramework;
 using Agilent.SS.Framework.Utilities;
 using Agilent.Cdf.Api;

@@ -6,7 +6,6 @@ using Agilent.Cdf.Api.UI.UIAdapters;
 using System.Collections;
 using System.Reflection;
 using Agilent.SS.Framework;
-using Agilent.SS.Framework.Settings;
 using Agilent.SS.Framework.DynamicProxy;
 using System.ServiceModel;
 using System.Runtime.CompilerServices;

@@ -72,7 +72,7 @@ namespace Agilent.SS.Framework.Visa
 			{
 				// With the PingEnabled setting (default true) the host must answer a ping before
 				// connecting; a null address leaves the session disconnected.
-				System.Net.IPAddress ipAddr = GlobalSettings.Parse<bool>("PingEnabled", true) ? VisaServices.PingAndParse(m_hostNameOrIP) : VisaServices.GetIPAddress(m_hostNameOrIP);
+				System.Net.IPAddress ipAddr = GlobalSettings.Parse("PingEnabled", true) ? VisaServices.PingAndParse(m_hostNameOrIP) : VisaServices.GetIPAddress(m_hostNameOrIP);
 
 				if (ipAddr != null)
 				{

@@ -9,7 +9,6 @@ using Agilent.SS.Framework.Visa;
 using OpenNETCF.Net.NetworkInformation;
 using System.Net;
 using System.Net.Sockets;
-using Agilent.SS.Framework.Common;
 
 
 namespace Agilent.SS.Framework.Visa
