@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.ServiceModel;
 using Agilent.Cdf.Api;
-using Agilent.Cdf.Api.ApplicationFramework;
 using Agilent.Cdf.Api.UI;
 
 namespace Agilent.SS.Framework

@@ -1,6 +1,3 @@
-using Agilent.Cdf.Api;
-using Agilent.Cdf.Api.ApplicationFramework;
-using Agilent.Cdf.Api.UI.Scpi;
 using System;
 using System.CodeDom;
 using System.Xml.Serialization;
@@ -326,9 +323,8 @@ namespace Agilent.SS.Framework
                 case InstrumentModelNumber.E6607A:
                     m_SetValuesForE6607A();
                     break;
-                // N5182B leaves the current values as they are, so calling this after another
-                // model was set keeps that model's limits rather than restoring the N5182B ones.
                 case InstrumentModelNumber.N5182B:
+                    m_SetValuesForN5182B();
                     break;
                 case InstrumentModelNumber.M9381A: 
                     m_SetValuesForM9381A();
@@ -381,8 +377,8 @@ namespace Agilent.SS.Framework
                     Min_IQ_DELAY = sg.QueryNumber("SOUR:DM:IQAD:DEL? MIN");
                     Max_ATT_VALUE = sg.QueryNumber(":SOUR:RAD:ARB:IQ:MOD:ATT? MAX");
                     Min_ATT_VALUE = sg.QueryNumber(":SOUR:RAD:ARB:IQ:MOD:ATT? MIN");
-                    Max_SampleClock = sg.QueryNumber(":SOUR:RAD:ARB:CLOCK:SRATE? MAX");
-                    Min_SampleClock = sg.QueryNumber(":SOUR:RAD:ARB:CLOCK:SRATE? MIN");
+                    Max_SampleClock = sg.QueryNumber(":SOUR:RAD:ARB:SCLock:RATE? MAX");
+                    Min_SampleClock = sg.QueryNumber(":SOUR:RAD:ARB:SCLock:RATE? MIN");
                     Max_IQOffset = sg.QueryNumber("SOUR:DM:IQAD:QOFFset? MAX");
                     Min_IQOffset = sg.QueryNumber("SOUR:DM:IQAD:QOFFset? MIN");
                 }

@@ -1255,7 +1255,7 @@ namespace Agilent.SS.Framework
             else
             {
                 // IQ
-                aw.Trace2DWidth = m.Trace1DWidth;
+                aw.Trace2DWidth = m.Trace2DWidth;
                 aw.Carrier2Frequency = m.Carrier2Frequency;
                 aw.CarrierScale2 = m.CarrierScale2;
             }
@@ -1592,9 +1592,10 @@ namespace Agilent.SS.Framework
             SendBlock(downloadCmd, array);
             if (selectWaveform == true)
             {
-                double rmsValue = Function.CalculateRms(array, null, 0);
-                Send(":SOURce:RADio:ARB:HEADER:RMS '" + file + "', " + rmsValue);
-                Send(":SOURce:RADio:ARB:WAV '" + file + "'");
+                // SelectWaveform plays the file only once the model is known.
+                if (!this.HardwareResource.Connected)
+                    this.HardwareResource.UpdateConnection(this);
+                SelectWaveform(this, file);
             }
         }
 

@@ -1187,6 +1187,9 @@ namespace Agilent.SS.Framework
             AxieAwg awg = new AxieAwg(Address);
             try
             {
+                // The active channel is kept by this object only; the new driver needs it to pick
+                // the traces and channels it starts.
+                awg.ActiveChannel = ActiveChannel;
                 awg.Download(pcFileName, "SignalStudio");
                 return true;
             }

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using Agilent.Cdf.Instrument;
 
 namespace Agilent.SS.Framework
 {
@@ -119,13 +118,13 @@ namespace Agilent.SS.Framework
                 string command = ":MEM:DATA:BIT '" + instrumentFileName + "'," + this.FileLengthInBits.ToString() + ",";
 
                 byte[] buf2 = new byte[length];
+                // The first block's header declares the whole output; later chunks continue it.
+                long totalBytes = this.FileFormat == BitFileFormat.OneZeroText ? (stream.Length + 7) >> 3 : stream.Length - stream.Position;
+                var session = sg.CurrentSession();
 
                 bool firstBlock = true;
                 do
                 {
-                    // Only the first block carries the command header; later blocks are sent with
-                    // an empty command.
-                    string cmd = (firstBlock) ? command : "";
 
                     long remained = stream.Length - stream.Position;
                     byte[] tmpbuff;
@@ -136,7 +135,7 @@ namespace Agilent.SS.Framework
                     {
                         buf2ex = (buf2.Length <= remained) ? buf2 : new byte[remained];
                         stream.Read(buf2ex, 0, buf2ex.Length);
-                        sg.SendBlock(cmd, buf2ex);
+                        SendChunk(session, firstBlock, command, buf2ex, totalBytes);
                     }
 
                     if (this.FileFormat == BitFileFormat.OneZeroText)
@@ -157,7 +156,7 @@ namespace Agilent.SS.Framework
                             }
 
                             Function.BitToByteConvert(buffer, buf2ex);
-                            sg.SendBlock(cmd, buf2ex);
+                            SendChunk(session, firstBlock, command, buf2ex, totalBytes);
                         }
                     }
 
@@ -180,7 +179,16 @@ namespace Agilent.SS.Framework
                     firstBlock = false;
 
                 } while (stream.Position < stream.Length);
+                session.WriteManyBlocksEnd();
             }
+        }
+
+        private static void SendChunk(Visa.InstrumentIOSession session, bool firstBlock, string command, byte[] data, long totalBytes)
+        {
+            if (firstBlock)
+                session.WriteManyBlocksStart(command, data, (int)totalBytes);
+            else
+                session.WriteManyBlocks(data);
         }
 
     }

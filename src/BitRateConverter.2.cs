@@ -60,7 +60,7 @@ namespace  Agilent.SS.Framework
     /// <summary>
     /// Default bit-rate converter that uses Digit.D0.
     /// </summary>
-    public class BitRateConverter : BitRateConverter<Digit.D0>
+    public class BitRateConverter : BitRateConverter<Integer<Digit.D0>>
     {
     }
 }

@@ -14,9 +14,8 @@ namespace Agilent.SS.Framework
         {
             Dictionary<AngleUnit, double> retDictionary = new Dictionary<AngleUnit, double>();
             retDictionary.Add(AngleUnit.Radian, 1);
-            // Degree entry is pi/180 here, so ConvertTo(pi, Degree) from radians yields 0.0548,
-            // not 180; mind the direction when changing it.
-            retDictionary.Add(AngleUnit.Degree, 0.01745329251994329576923690768489);
+            // About 57.2958 degrees per radian, so pi rad shows as 180 deg.
+            retDictionary.Add(AngleUnit.Degree, 1 / 0.01745329251994329576923690768489);
             return retDictionary;
         }
 

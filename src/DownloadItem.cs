@@ -3,7 +3,6 @@ using System.Globalization;
 using System.Linq;
 using System.IO;
 using System.Threading;
-using Agilent.Cdf.Instrument;
 
 namespace Agilent.SS.Framework
 {

@@ -62,6 +62,12 @@ namespace Agilent.SS.Framework
         {
             throw new NotSupportedException();
         }
+
+        public override string NonDefault(object target)
+        {
+            TMember actual = getDelegate((T)target);
+            return System.Collections.Generic.EqualityComparer<TMember>.Default.Equals(actual, DefaultValue) ? null : actual?.ToString();
+        }
     }
 
     public sealed class DynamicAccessor

@@ -1,9 +1,6 @@
 using System;
 using System.IO;
 using System.Diagnostics;
-using Agilent.Cdf.Instrument.Scpi;
-using Agilent.Cdf.Instrument.Scpi.ApplianceLib.M8195A.Core;
-using Agilent.Cdf.Instrument.Scpi.ApplianceLib.M8195A;
 using Agilent.SS.Framework.Visa;
 
 namespace Agilent.SS.Framework

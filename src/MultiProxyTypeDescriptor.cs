@@ -114,7 +114,7 @@ namespace Agilent.SS.Framework
 
                 if (filter != null) proxyDescriptor = new ProxyTypeDescriptor(filter[i], target); else proxyDescriptor = new ProxyTypeDescriptor(target);
 
-                var props = proxyDescriptor.GetProperties(attributes);
+                var props = ((ICustomTypeDescriptor)proxyDescriptor).GetProperties(attributes);
                 foreach (PropertyDescriptor p in props)
                 {
                     BasePropertyDescriptor proxyProp = p as BasePropertyDescriptor;
@@ -140,7 +140,7 @@ namespace Agilent.SS.Framework
                 }
                 if (i == 0)
                 {
-                    defaultPropertyDesc = proxyDescriptor.GetDefaultProperty();
+                    defaultPropertyDesc = ((ICustomTypeDescriptor)proxyDescriptor).GetDefaultProperty();
                 }
             }
 

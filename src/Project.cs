@@ -6,9 +6,7 @@ using System.Xml.Serialization;
 using System.Linq;
 
 using Agilent.Cdf.Api.ApplicationFramework;
-using Agilent.SS.Framework.Utilities;
 using Agilent.Cdf.Api;
-using Agilent.SS.Framework.Security;
 using Agilent.SS.Framework.Scpi;
 
 namespace Agilent.SS.Framework
@@ -167,6 +165,22 @@ namespace Agilent.SS.Framework
             return null;
         }
 
+        /// <summary>
+        /// Name of the signal format the project produces; subclasses name theirs.
+        /// </summary>
+        public virtual string Format
+        {
+            get { return null; }
+        }
+
+        /// <summary>
+        /// Builds the Gui tree from the UI description.
+        /// </summary>
+        public virtual NodeInfo BuildGuiTree()
+        {
+            return BuildUIDescription() as NodeInfo;
+        }
+
         public virtual void Initialize()
 		{}
         #endregion
@@ -198,8 +212,9 @@ namespace Agilent.SS.Framework
 			else
 			{
 				Type t = settings.GetType();
-				// only class type and not string will be inspected
-				if (t.IsClass && t!=typeof(string))
+				// only class type and not string will be inspected; an instrument is skipped, because its
+				// getters query the device and throw while it is not connected
+				if (t.IsClass && t!=typeof(string) && !(settings is Instrument))
 				{
 					// Nested class properties are walked recursively, so a cycle of references
 					// would never end.
@@ -354,9 +369,8 @@ namespace Agilent.SS.Framework
         /// </summary>
         public void ProcessSettingChange(MethodContext context)
         {
-            // Set to recalc everything in case the user overrides DoCouplings.
-            context.ActionFlags = ActionFlags.Default;
-
+            // The flags come from the interceptor (Default for a set, RefreshUI for Add*/Duplicate*,
+            // the trees for Remove*).
             // DoCouplings runs before ValueChanged so handlers see coupled values.
             if ((context.ActionFlags & ActionFlags.DoCouplings) == ActionFlags.DoCouplings)
                 DoCouplings(context);

@@ -77,9 +77,8 @@ namespace Agilent.SS.Framework
                     readOnly = readOnly || filter.DoMatchReadOnly(bpd, filter.readOnlyPattern);
                 }
             }
-            // Only the head filter's readOnlyPattern decides whether the result is written back;
-            // patterns further down the chain change readOnly but are not applied on their own.
-            if (readOnlyPattern != null) bpd.IsPropertyReadOnly = readOnly;
+            // Every read-only rule of the chain, pattern or delegate, locks the property.
+            bpd.IsPropertyReadOnly = readOnly;
 
             // Locked class-typed properties get the empty editor and a read-only converter, so the
             // grid shows no editing popup or sub-property editing.

@@ -117,6 +117,15 @@ namespace Agilent.SS.Framework
         }
 
         /// <summary>
+        /// Returns the value as text, or null when it equals the default value.
+        /// </summary>
+        public override string NonDefault(object target)
+        {
+            TProperty actual = this.getDelegate((T)target);
+            return System.Collections.Generic.EqualityComparer<TProperty>.Default.Equals(actual, this.DefaultValue) ? null : actual?.ToString();
+        }
+
+        /// <summary>
         /// Converts property value to string.
         /// </summary>
         /// <param name="target">Target.</param>

@@ -4,20 +4,6 @@ using System.Runtime;
 using System.Xml.Serialization;
 using Agilent.SS.Framework;
 using System.ServiceModel;
-using Agilent.Cdf.Api;
-using Agilent.Cdf.Api.AppFramework;
-using Agilent.Cdf.Api.Basic;
-using Agilent.Cdf.Api.Endpoints;
-using Agilent.Cdf.Api.HardwareTree;
-using Agilent.Cdf.Api.Service.ElementInformation;
-using Agilent.Cdf.Api.Service.ErrorCheck;
-using Agilent.Cdf.Api.Service.Resources;
-using Agilent.Cdf.Api.Service.ScpiMsgBus;
-using Agilent.Cdf.Api.Service.SessionHandling;
-using Agilent.Cdf.Api.Service.StateStore;
-using Agilent.Cdf.Api.UI.Scpi;
-using Agilent.Cdf.Api.UI.Scpi.Forms;
-using Agilent.Dca.Hooks;
 
 
 namespace Agilent.SS.Framework

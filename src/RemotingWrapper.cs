@@ -149,7 +149,7 @@ namespace Agilent.SS.Framework
 		{
 			var itemNames = path.Split('.');
             string itemNamePath = path;
-            object realInstance = newValue;
+            object realInstance = value;
 
             if (itemNames.Length > 1)
             {

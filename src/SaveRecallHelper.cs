@@ -167,7 +167,7 @@ namespace Agilent.SS.Framework
             return doc;
         }
 
-        public static object RecallFromXDocument(Type settingsType, XDocument doc, Type[] extraTypes)
+        public static object RecallFromXDocument(Type settingsType, XDocument doc, Type[] extraTypes = null)
         {
             if (settingsType == null) throw new ArgumentNullException("settingsType");
             if (doc == null) throw new ArgumentNullException("doc");

@@ -1673,7 +1673,7 @@ namespace Agilent.SS.Framework
 				if (this.InstrumentModelNumber == InstrumentModelNumber.M9383B)
                     Send(":SOUR:SIGNAL" + BasebandChannelAssignment + ":WAVeform:TRIG:TYPE " + s);
                 else if (!IsEsgPsg(this.InstrumentModelNumber))
-					Send(":SOUR:ARB:TRIG:TYPE " + s);
+					Send(":SOUR:RAD:ARB:TRIG:TYPE " + s);
 				else
 					Send(":SOUR:RAD:ARB:TRIG:TYPE " + s);
 			}
@@ -1738,7 +1738,7 @@ namespace Agilent.SS.Framework
 				if (this.InstrumentModelNumber == InstrumentModelNumber.M9383B)
                     Send(":SOUR:SIGNAL" + BasebandChannelAssignment + ":WAVeform:TRIG:SOUR " + s);
                 else if (!IsEsgPsg(this.InstrumentModelNumber))
-					Send(":SOUR:ARB:TRIG:SOUR " + s);
+					Send(":SOUR:RAD:ARB:TRIG:SOUR " + s);
 				else
 					Send(":SOUR:RAD:ARB:TRIG:SOUR " + s);
 			}
@@ -2861,10 +2861,9 @@ namespace Agilent.SS.Framework
 			{
 				waveformName = waveformName.Substring(5, waveformName.Length - 5);
 			}
-			// The waveform name goes into the pattern unescaped, so regex metacharacters in a name
-			// change what matches. The "WFM1:" prefix is removed first because catalog entries
-			// list bare names.
-			Regex rx = new Regex("\"" + waveformName + @",WFM1,(?<number>\d+)""", RegexOptions.IgnoreCase);
+			// The name is escaped so regex symbols in it are matched literally. The "WFM1:" prefix
+			// is removed first because catalog entries list bare names.
+			Regex rx = new Regex("\"" + Regex.Escape(waveformName) + @",WFM1,(?<number>\d+)""", RegexOptions.IgnoreCase);
 			string value = rx.Match(ret).Groups["number"].Value;
 			if (string.IsNullOrEmpty(value))
 			{

@@ -41,8 +41,8 @@ namespace Agilent.SS.Framework
         /// </summary>
         private double frequency = 6e9;
         private double amplitude = -30.00;
-        private double relativeAmplitude;
-        private int basebandChannelAssignment = 1;
+        private string relativeAmplitude = "-30";
+        private string basebandChannelAssignment = "1";
         private bool rfOutputEnabled = true;
         private bool iqAdjustmentsEnabled;
         private double iOffset;
@@ -234,11 +234,11 @@ namespace Agilent.SS.Framework
             }
         }
         [Category(categoryBasic)]
-        [DefaultValue(-30.00)]
+        [DefaultValue("-30")]
         [Position(3)]
         [TypeConverter(typeof(DBmConverter))]
         [SRDescription("SignalGeneratorAmplitudeDescr")]
-        public override double RelativeAmplitude 
+        public override string RelativeAmplitude 
         {
             // Relative amplitude uses the same dBm converter as Amplitude.
             get
@@ -251,10 +251,10 @@ namespace Agilent.SS.Framework
             }
         }
         [Category(categoryBasic)]
-        [DefaultValue(1)]
+        [DefaultValue("1")]
         [Position(2)]
         [SRDescription("Baseband Channel Assignment")]
-        public override int BasebandChannelAssignment
+        public override string BasebandChannelAssignment
         {
             // The channel number is stored as given. The starting channel is 1, not 0.
             get
@@ -517,7 +517,7 @@ namespace Agilent.SS.Framework
         [RtfDescription("SignalGeneratorALCBandwidthDescr")]
         [DisplayName("ALC Bandwidth")]
         [Position(2)]
-        public override AlcLoopBandwidth AlcLoopBandwidth
+        public AlcLoopBandwidth AlcLoopBandwidth
         {
             // Shown through EnumDescConverter, so the sheet lists enum descriptions rather than
             // raw member names.
@@ -999,7 +999,7 @@ namespace Agilent.SS.Framework
         [RtfDescription("SignalGeneratorExternalPolarityDescr")]
         [DisplayName("External Polarity")]
         [Position(4)]
-        public override Polarity ExternalSourcePolarity
+        public override Polarity ExternalPolarity
         {
             // The field starts at Negative to agree with the declared default.
             get
@@ -1152,7 +1152,7 @@ namespace Agilent.SS.Framework
         [RtfDescription("SignalGeneratorReal-timeNoiseDescr")]
         [DisplayName("Real-time Noise")]
         [Position(1)]
-        public override bool RealtimeNoiseEnabled
+        public override bool RealtimeAwgnEnabled
         {
             // Toggling noise leaves the stored noise parameters unchanged.
             get

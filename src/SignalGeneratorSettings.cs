@@ -3,7 +3,6 @@ using System.Linq;
 using System.Reflection;
 using System.ComponentModel;
 using System.Xml.Serialization;
-using Agilent.Cdf.Api.ApplicationFramework;
 using System.Threading;
 
 namespace Agilent.SS.Framework
@@ -1625,7 +1624,7 @@ namespace Agilent.SS.Framework
             get { return iqContinuous; }
             set
             {
-                if (iqContinuous == Continuous.ResetAndRun) throw new ArgumentOutOfRangeException("value");
+                if (value == Continuous.ResetAndRun) throw new ArgumentOutOfRangeException("value");
                 iqContinuous = value;
             }
         }

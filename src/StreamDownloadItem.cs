@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.IO;
 using System.Security.Cryptography;
-using Agilent.Cdf.Instrument;
 
 namespace Agilent.SS.Framework
 {
@@ -38,8 +37,8 @@ namespace Agilent.SS.Framework
             }
 
             StreamDownloadItem cachedStreamItem = cachedItem as StreamDownloadItem;
-            // A hash is only set after a compare has run, so a cached item that never had one is
-            // always sent again.
+            // A hash is set when an item is downloaded from a seekable stream; a cached item
+            // without one is always sent again.
             if (cachedStreamItem.Hash == null)
             {
                 // download when cached item's hash is null.
@@ -73,6 +72,14 @@ namespace Agilent.SS.Framework
         {
             try
             {
+                if (InputStream.CanSeek)
+                {
+                    // The hash lets a later item with the same content skip the download; the
+                    // stream is sent from its start.
+                    InputStream.Seek(0, SeekOrigin.Begin);
+                    Hash = MD5.Create().ComputeHash(InputStream);
+                    InputStream.Seek(0, SeekOrigin.Begin);
+                }
                 this.DoDownload(signalGenerator, InputStream, InstrumentFileName, fd);
                 
             }

@@ -646,11 +646,11 @@ namespace Agilent.SS.Framework
                 // paths are not active together.
                 SendNumber(":SOUR:DM:STAT", 0.0);
                 // Check the pulse modulator
-                if (settings.GetOptions().Contains("UNU") || settings.GetOptions().Contains("UNW"))
+                if (GetOptions().Contains("UNU") || GetOptions().Contains("UNW"))
                     Send(":SOURce:PULM:STATe OFF");
 
                 // Check the frequency option present ?
-                if (settings.GetOptions().Contains("602"))
+                if (GetOptions().Contains("602"))
                     Send(":SOURce:RADio:ARB:STATe OFF");
 
                 psgObj.IQAdjustmentsEnabled = false;
@@ -674,7 +674,7 @@ namespace Agilent.SS.Framework
             {
             }
 
-            if (settings.GetOptions().Contains("602"))
+            if (GetOptions().Contains("602"))
                 psgObj.Send(":SOURce:RADio:ARB:MARKer:RFBLank OFF");
 
             psgObj.AlcEnabled = settings.AlcEnabled;
@@ -744,11 +744,11 @@ namespace Agilent.SS.Framework
                     manualValue = powerRms;
                 }
 
-                // The reference level is written only for Fixed and Manual. For Rms the computed
-                // powerRms replaces manualValue but is never sent, so the instrument keeps its
-                // current level.
+                // The reference level is written for Fixed, Manual and Rms; for Rms it is the
+                // computed powerRms.
                 if (settings.PowerSearchReference == PowerSearchReference.Fixed
-                    || settings.PowerSearchReference == PowerSearchReference.Manual)
+                    || settings.PowerSearchReference == PowerSearchReference.Manual
+                    || settings.PowerSearchReference == PowerSearchReference.Rms)
                 {
                     PowerSearchManualLevel = manualValue;
                 }

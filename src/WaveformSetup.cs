@@ -1,13 +1,11 @@
 using System;
 using System.Collections.ObjectModel;
-using Agilent.Cdf.Scpi;
 using System.Text;
 using System.Xml.Serialization;
 using System.Xml.Schema;
 using System.Reflection.Emit;
 using System.Reflection;
 using System.ComponentModel;
-using Agilent.Cdf.ApplicationFramework;
 namespace Agilent.SS.Framework
 {
 	[ScpiNodeName("WFM")]

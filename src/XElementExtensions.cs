@@ -1107,9 +1107,9 @@ namespace Agilent.SS.Framework
             if (child == null)
                 return currentValue;
 
-            // The overload is picked at compile time for an unconstrained T, so this binds to the
-            // Parse(Type) overload...
-            return child.Parse(currentValue);
+            // Parse(Type) reads the child's text as T.
+            object value = child.Parse(typeof(T));
+            return value == null ? currentValue : (T)value;
         }
 
         /// <summary>

@@ -44,7 +44,7 @@ namespace Agilent.SS.Framework
                 //All the types in their assembly are all possible derived type of Settings.
                 //On the other hand, Measurement is not polymorphic.
                 //So we need to find the types that really used by Settings. 
-                AssemblyLoader loader = ProxyGenerator.GetSingleton().GetAssemblyLoader(a);
+                AssemblyLoaderBase loader = ProxyGenerator.GetSingleton().GetAssemblyLoader(a);
                 if (loader != null)
                 {
                     IEnumerable<Type> aTypes = 

@@ -486,9 +486,9 @@ namespace Agilent.SS.Framework.DynamicProxy
 					// Lock and return-value flags are set before the signature check below, so an
 					// interceptor with the wrong signature can still turn on locking or
 					// return-value capture.
-					if ((methodFilterAttr.Mode & MethodFilterMode.LockWhenExecute) == MethodFilterMode.LockWhenExecute)
+					if ((methodFilterAttr.Mode & EntryMode.Lock) == EntryMode.Lock)
 						usedLock = true;					
-					if ((methodFilterAttr.Mode & MethodFilterMode.BehaviorModifyReturnValue) == MethodFilterMode.BehaviorModifyReturnValue)
+					if ((methodFilterAttr.Mode & EntryMode.RecordReturnValue) == EntryMode.RecordReturnValue)
 						usedReturnValue = true;
 					
 					var subParam = interceptor.GetParameters();
@@ -498,15 +498,15 @@ namespace Agilent.SS.Framework.DynamicProxy
 						continue;
 					// The else-if chain puts an interceptor in one list only; when several mode
 					// bits are set, Before wins over Replace, and Replace over After.
-					if((methodFilterAttr.Mode & MethodFilterMode.Before) == MethodFilterMode.Before && interceptor.ReturnParameter.ParameterType.Equals(typeof(void)))
+					if((methodFilterAttr.Mode & EntryMode.Pre) == EntryMode.Pre && interceptor.ReturnParameter.ParameterType.Equals(typeof(void)))
 					{
 						beforeMethods.Add(interceptor);
 					}
-					else if((methodFilterAttr.Mode & MethodFilterMode.Replace) == MethodFilterMode.Replace && (item.ReturnType.IsAssignableFrom(interceptor.ReturnType) || interceptor.ReturnType.Equals(typeof(object))))
+					else if((methodFilterAttr.Mode & EntryMode.Replace) == EntryMode.Replace && (item.ReturnType.IsAssignableFrom(interceptor.ReturnType) || interceptor.ReturnType.Equals(typeof(object))))
 					{
 						replaceMethods.Add(interceptor);
 					}
-					else if((methodFilterAttr.Mode & MethodFilterMode.After) == MethodFilterMode.After && interceptor.ReturnParameter.ParameterType.Equals(typeof(void)))
+					else if((methodFilterAttr.Mode & EntryMode.Post) == EntryMode.Post && interceptor.ReturnParameter.ParameterType.Equals(typeof(void)))
 					{
 						// Locked after-hooks run inside the lock; the rest go to finallyMethods,
 						// which run after the lock is released but are not in a try/finally and so
@@ -582,8 +582,8 @@ namespace Agilent.SS.Framework.DynamicProxy
 
 			ModifyReturnValue(itemParamInfos, item.ReturnType, methodCtxField, statements);
 			
-			// The whole body is wrapped in lock(m_interceptor), which throws at run time if the
-			// interceptor is null.
+			// The whole body is wrapped in a lock on m_interceptor; while the base constructor runs
+			// the interceptor is still null and no lock is taken.
 			if (usedLock)
 			{
 				var lockStatement = new CodePatternLock(new CodeVariableReferenceExpression(interceptorFieldName));

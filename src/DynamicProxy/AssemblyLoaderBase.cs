@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.CodeDom;
 using System.CodeDom.Compiler;
-using Agilent.SS.Framework.Hooks;
 using System.Reflection;
 
 namespace Agilent.SS.Framework.DynamicProxy

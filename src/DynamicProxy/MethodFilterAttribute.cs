@@ -28,14 +28,14 @@ namespace Agilent.SS.Framework.DynamicProxy
         /// </summary>
         public EntryMode Mode { get; set; }
         /// <summary>
-        /// True only when every bit of EntryMode.Locker is set in Mode; any other flags combined
+        /// True only when every bit of EntryMode.Lock is set in Mode; any other flags combined
         /// with it do not change the result.
         /// </summary>
         public bool IsLocked
         {
             get
             {
-                return ((int)EntryMode.Locker == ((int)Mode & (int)EntryMode.Locker));
+                return ((int)EntryMode.Lock == ((int)Mode & (int)EntryMode.Lock));
             }
         }
         /// <summary>

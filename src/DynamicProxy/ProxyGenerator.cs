@@ -4,8 +4,6 @@ using System.CodeDom.Compiler;
 using System.CodeDom;
 using Microsoft.CSharp;
 using System.Reflection;
-using Agilent.USLM.Framework;
-using Agilent.SignalStudio.Framework;
 
 namespace Agilent.SS.Framework.DynamicProxy
 {

@@ -19,6 +19,7 @@ namespace Agilent.SS.Framework.Engine
         long cacheIndex;
         long length;
         bool changed;
+        bool cacheDirty;
 
         public override long Length
         {
@@ -34,6 +35,7 @@ namespace Agilent.SS.Framework.Engine
                 long cacheEnd = this.cacheIndex + this.cache.Length;
                 if (index < this.cacheIndex || index >= cacheEnd)
                 {
+                    this.WriteBackCache();
                     this.stream.Position = index;
                     this.cacheIndex = index;
                     this.stream.Read(this.cache, 0, this.cache.Length);
@@ -48,27 +50,37 @@ namespace Agilent.SS.Framework.Engine
                 long cacheEnd = this.cacheIndex + this.cache.Length;
                 if (index < this.cacheIndex || index >= cacheEnd)
                 {
-                    // A negative cacheIndex means the window holds no file data, so there is
-                    // nothing to write back.
-                    if (this.cacheIndex >= 0)
-                    {
-                        this.stream.Position = this.cacheIndex;
-                        // Write-back is clipped at the buffer end, e.g. length 1000000 and
-                        // cacheIndex 900000 writes 100000 bytes, not 524288.
-                        int count = (int)Math.Min(this.length-this.cacheIndex, this.cache.Length);
-                        this.stream.Write(this.cache, 0, count);
-                    }
+                    this.WriteBackCache();
                     this.stream.Position = index;
                     this.cacheIndex = index;
                     this.stream.Read(this.cache, 0, this.cache.Length);
                 }
                 this.cache[index-this.cacheIndex] = value;
+                this.cacheDirty = true;
             }
         }
 
         public override bool Changed
         {
             get { return changed; }
+        }
+
+        /// <summary>
+        /// Writes bytes set through the indexer back to the file before the window moves.
+        /// </summary>
+        private void WriteBackCache()
+        {
+            // A negative cacheIndex means the window holds no file data, so there is nothing to
+            // write back.
+            if (this.cacheDirty && this.cacheIndex >= 0)
+            {
+                this.stream.Position = this.cacheIndex;
+                // Write-back is clipped at the buffer end, e.g. length 1000000 and cacheIndex
+                // 900000 writes 100000 bytes, not 524288.
+                int count = (int)Math.Min(this.length-this.cacheIndex, this.cache.Length);
+                this.stream.Write(this.cache, 0, count);
+            }
+            this.cacheDirty = false;
         }
 
         public LargeByteBuffer(string fileName, long numberOfBytes)
@@ -87,6 +99,7 @@ namespace Agilent.SS.Framework.Engine
 
         public override void Read(long index, byte[] data)
         {
+            this.WriteBackCache();
             if (this.cacheIndex <= index)//目标区域头部可能和cache相交
             {
                 long cacheEnd = this.cacheIndex + this.cache.Length;
@@ -179,6 +192,7 @@ namespace Agilent.SS.Framework.Engine
         public override void Write(long index, byte[] data)
         {
             this.changed = true;
+            this.WriteBackCache();
             this.stream.Position = index;
             // Clipped at the buffer length, so a write never grows the file.
             int count = (int)Math.Min(this.length-index, data.Length);

@@ -31,7 +31,7 @@ namespace Agilent.SS.Framework.Engine
 			this.stream.SetLength(numberOfSamples * 16);
 
 			// Cache of up to 512KB, 16 bytes per complex sample.
-			this.cacheBytes = new byte[(int)Math.Min(numberOfSamples, 512 * 1024)];
+			this.cacheBytes = new byte[(int)Math.Min(numberOfSamples * 16, 512 * 1024)];
 			this.cacheComplexLength = this.cacheBytes.Length / 16;
 			this.cacheIndex = -this.cacheComplexLength;
 		}
@@ -286,7 +286,7 @@ namespace Agilent.SS.Framework.Engine
 			} while (offset < length);
 
 			this.PeakValue = peakValue;
-			this.Rms = power / this.Length * this.ExtraScaling / this.PeakValue;
+			this.Rms = Math.Sqrt(power / this.Length) * this.ExtraScaling / this.PeakValue;
 
 			if (this.PeakValue <= 0)
 			{
@@ -359,7 +359,7 @@ namespace Agilent.SS.Framework.Engine
 				offset += data.Length;
 			} while (offset < length);
 
-			this.Rms = power / this.Length * this.ExtraScaling / this.PeakValue;
+			this.Rms = Math.Sqrt(power / this.Length) * this.ExtraScaling / this.PeakValue;
 
 			if (this.Rms <= 0 || this.Rms > 1) this.Rms = 1;
 		}

@@ -52,7 +52,9 @@ namespace Agilent.SS.Framework.Engine
 
         public byte[] ToArray()
         {
-            return this.array.ToArray();
+            var a = new byte[this.array.Length];
+            this.array.CopyTo(a);
+            return a;
         }
 
         /// <summary>
@@ -131,7 +133,9 @@ namespace Agilent.SS.Framework.Engine
 
         public Complex[] SampleArray()
         {
-            return (Complex[])this.array.ToArray();
+            var a = new Complex[this.array.Length];
+            this.array.CopyTo(a);
+            return a;
         }
 
         /// <summary>

@@ -531,12 +531,13 @@ namespace Agilent.SS.Framework.Engine
 				}
 				finally
 				{
-					if (IO.File.Exists(this.waveform.OutputFileName))
+					// Only a temp export is removed (with its directory); a file the user exported stays.
+					if (IO.File.Exists(this.waveform.OutputFileName) && this.waveform.OutputFileName.StartsWith(TempWaveformPath, StringComparison.OrdinalIgnoreCase))
 					{
 						IO.File.Delete(this.waveform.OutputFileName);
 
 						string dir = IO.Path.GetDirectoryName(this.waveform.OutputFileName);
-						IO.Directory.Delete(dir);
+						StaticMethods.Delete(dir);
 					}
 				}
 

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using Agilent.Cdf.Api.UI;
 using System.ServiceModel.Dispatcher;
-using Agilent.Cdf.Api.Server;
 using System.ServiceModel;
 using Agilent.Cdf.Api.ApplicationFramework;
 

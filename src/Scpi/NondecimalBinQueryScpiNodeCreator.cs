@@ -3,7 +3,6 @@ using Agilent.Cdf.Api.UI;
 using Agilent.Cdf.Api.UI.Scpi;
 using Agilent.Cdf.Api.UI.UIAdapters;
 using Agilent.Dca.Hooks;
-using Agilent.SS.Framework.Collections.ImmutableCollections;
 using Agilent.SS.Framework.DynamicProxy;
 using System;
 using System.Collections;

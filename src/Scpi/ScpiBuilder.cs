@@ -613,6 +613,17 @@ namespace Agilent.SS.Framework.Scpi
             return result;
         }
 
+        /// <summary>
+        /// The last keyword of a path with its bracket form: "ABORt" from
+        /// "[:SENSe]:CORRection:ALLChannels:ABORt", "[:STATe]" from "SOURce1:LOCal[:STATe]".
+        /// </summary>
+        public string ExtractCommandString(string scpiCommand)
+        {
+            string[] parts = SplitScpiString(scpiCommand);
+            string last = parts.Length == 0 ? string.Empty : parts[parts.Length - 1];
+            return last.StartsWith("[", StringComparison.Ordinal) ? "[:" + last.Substring(1) : last;
+        }
+
         public static string ExtractSimpleScpi(string scpiCommand)
         {
             string[] preBuildStringSplitArray = SplitScpiString(scpiCommand);

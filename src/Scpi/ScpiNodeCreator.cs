@@ -622,7 +622,7 @@ namespace Agilent.SS.Framework.Scpi
 			}
 			else if (listDataElement != null)
 			{
-				ListValue _listValue =  returnValue as NondecimalValue;
+				ListValue _listValue =  returnValue as ListValue;
 				if (_listValue != null)
 				{
 					returnValue = _listValue.ToArray();
@@ -781,13 +781,13 @@ namespace Agilent.SS.Framework.Scpi
 
 		private Agilent.Cdf.Api.UI.DataElement dataElement;
 
-		public Agilent.SS.Framework.Scpi.ScpiNodeNameAttribute Attribute
+		public Agilent.SS.Framework.ScpiNodeNameAttribute Attribute
 		{
 			get { return attribute; }
 			set { attribute = value; }
 		}
 
-		private Agilent.SS.Framework.Scpi.ScpiNodeNameAttribute attribute;
+		private Agilent.SS.Framework.ScpiNodeNameAttribute attribute;
 
 		public System.Reflection.MemberInfo MemberInfo
 		{

@@ -11,9 +11,7 @@ using System.ServiceModel;
 using System.Runtime.CompilerServices;
 using System.ComponentModel;
 using System.Globalization;
-using Agilent.Cdf.Utilities;
 using Agilent.Dca.Hooks;
-using Agilent.Cdf.Session;
 
 namespace Agilent.SS.Framework.Scpi
 {

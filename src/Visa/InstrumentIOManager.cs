@@ -1,4 +1,3 @@
-using Agilent.CommandExpert.IO;
 
 namespace Agilent.SS.Framework.Visa
 {

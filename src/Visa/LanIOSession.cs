@@ -273,8 +273,11 @@ namespace Agilent.SS.Framework.Visa
 				int nextChar = m_scpiIn.BaseStream.ReadByte();
 				if (nextChar != '#')
 				{
-					// reset buffer
+					// reset buffer; the rest of a non-block reply is read off so the next query
+					// gets its own reply
 					m_scpiIn.DiscardBufferedData();
+					if (nextChar >= 0 && nextChar != '\n')
+						m_scpiIn.ReadLine();
 					return;
 				}
 

@@ -4,7 +4,6 @@ using System.Text.RegularExpressions;
 using System.Collections.Generic;
 using System.Security.Principal;
 using System.Net.NetworkInformation;
-using Agilent.SS.Framework.Utilities;
 using Agilent.SS.Framework.Visa;
 using OpenNETCF.Net.NetworkInformation;
 using System.Net;

@@ -1,0 +1,134 @@
+using System.Linq;
+using Agilent.SS.Framework;
+using Agilent.SS.Framework.DynamicProxy;
+using Xunit;
+
+namespace Agilent.SS.Framework.Tests
+{
+    /// <summary>Proxy types are generated once per process by a singleton that takes no lock, so the tests that
+    /// create proxies share one collection and never run at the same time.</summary>
+    [Collection("DynamicProxy")]
+    public class ProxyTests
+    {
+        /// <summary>A host project: its couplings lock the comment of a channel while fast download is on.</summary>
+        class CouplingProject : ArbProject
+        {
+            public int Couplings;
+
+            protected override void DoCouplings(MethodContext context)
+            {
+                Couplings++;
+                foreach (ArbChannelSettings channel in Target.Items)
+                    context.SetReadOnly(channel.WaveformSetup, "Comment", channel.WaveformSetup.SequenceEnabled);
+            }
+        }
+
+        static WaveformSetup ProxiedSetup(Project project)
+        {
+            return ((ArbChannelSettings)project.Proxy.Items[0]).WaveformSetup;
+        }
+
+        [Fact]
+        public void ProxiedSetRunsCouplingsAndRaisesValueChanged()
+        {
+            var project = new CouplingProject();
+            project.Reset(1);
+            MethodContext changed = null;
+            project.ValueChanged += (s, c) => changed = c;
+            int couplings = project.Couplings;
+
+            var setup = ProxiedSetup(project);
+            Assert.IsAssignableFrom<IProxyTargetProvider>(setup);
+            setup.WaveformName = "my wave!";
+
+            Assert.Equal("mywave", ((ArbChannelSettings)project.Target.Items[0]).WaveformSetup.WaveformName);
+            Assert.Equal(couplings + 1, project.Couplings);
+            Assert.Equal("Items[0].WaveformSetup.WaveformName", changed.MakePropertyPath());
+            Assert.Same(project, changed.FindProject());
+        }
+
+        [Fact]
+        public void AddAndRemoveThroughProxyRebuildTheTrees()
+        {
+            var project = new ArbProject();
+            project.Reset(1);
+            var flags = new System.Collections.Generic.List<ActionFlags>();
+            project.GuiTreeRefreshRequired += (s, c) => flags.Add(c.ActionFlags);
+            var setup = ProxiedSetup(project);
+
+            Assert.Equal(0, setup.AddCarrier(typeof(Carrier)));
+            Assert.Equal(1, setup.DuplicateCarrier(0));
+            Assert.Equal(2, setup.Carrier.Count);
+            Assert.IsAssignableFrom<IProxyTargetProvider>(setup.Carrier[1]);
+            setup.RemoveCarrier(0);
+
+            Assert.Single(setup.Carrier);
+            Assert.Equal(new[] { ActionFlags.RefreshUI, ActionFlags.RefreshUI, ActionFlags.RefreshUI | ActionFlags.ClearClosedSettings }, flags.ToArray());
+        }
+
+        [Fact]
+        public void CouplingSetReadOnlyRefusesProxiedSet()
+        {
+            var project = new CouplingProject();
+            project.Reset(1);
+            var setup = ProxiedSetup(project);
+            setup.Comment = "first";
+            setup.SequenceEnabled = true;
+            int changes = 0;
+            project.ValueChanged += (s, c) => changes++;
+
+            setup.Comment = "second";
+
+            Assert.Equal("first", setup.Comment);
+            Assert.Equal(0, changes);
+            Assert.True(project.DefaultContext.GetReadOnly(setup, "Comment"));
+            setup.SequenceEnabled = false;
+            setup.Comment = "third";
+            Assert.Equal("third", setup.Comment);
+        }
+
+        [Fact]
+        public void ReflectionCacheInvokersReadWriteAndCall()
+        {
+            var setup = new WaveformSetup();
+            var length = ReflectionCache.GetPropertyItem(typeof(WaveformSetup), "WaveformLength");
+            length.StringToValue(setup, "2048");
+            Assert.Equal(2048L, setup.WaveformLength);
+            Assert.Equal("2048", length.ValueToString(setup));
+
+            var comment = ReflectionCache.GetPropertyItem(typeof(WaveformSetup), "Comment");
+            Assert.Null(comment.Invoker.NonDefault(setup));
+            comment.SetValue(setup, "note");
+            Assert.Equal("note", comment.Invoker.NonDefault(setup));
+
+            var add = ReflectionCache.GetMethodItem(typeof(WaveformSetup), "AddCarrier", new[] { typeof(System.Type) });
+            Assert.Equal(0, add.Invoke(setup, typeof(Carrier)));
+            Assert.Single(setup.Carrier);
+
+            var field = new FieldPropertyInvoker<WaveformSetup, string>("waveformName");
+            field.SetValue(setup, "raw name!");
+            Assert.Equal("raw name!", setup.WaveformName);
+        }
+
+        [Fact]
+        public void ResetBuildsChannelsWithNavigatorsAndRefreshRebuildsTree()
+        {
+            var project = new ArbProject();
+            project.Reset(2);
+            Assert.Equal(2, project.Target.Items.Count);
+            Assert.All(project.Target.Items, ch =>
+                Assert.IsType<SignalGeneratorNavigator>(((ArbChannelSettings)ch).HardwareSetup.Instruments.Single()));
+
+            int refreshes = 0;
+            project.GuiTreeRefreshRequired += (s, c) => refreshes++;
+            project.ResetChannel(5);
+            Assert.Equal(0, refreshes);
+            project.ResetChannel(1);
+            project.Refresh();
+            Assert.Equal(2, refreshes);
+
+            project.Reset(1);
+            Assert.Single(project.Target.Items);
+        }
+    }
+}
