@@ -83,6 +83,29 @@ namespace Agilent.SS.Framework.Tests
             Assert.Equal(date.Value.ToString("MMMM yyyy", new CultureInfo("en-US")), date.MonthAndYear);
         }
 
+        [Fact]
+        public void ToolsDumpArraysAndReadFilesBack()
+        {
+            string path = Path.GetTempFileName();
+            try
+            {
+                // order {1, 0} prints the transposed table, one row per line.
+                Tools.Dump(path, new int[,] { { 1, 2, 3 }, { 4, 5, 6 } }, new[] { 1, 0 });
+                Tools.Append(path, new List<string> { "a", "b" }, ",");
+                Assert.Equal(new[] { "1 4 ", "2 5 ", "3 6 ", "a,b," }, Tools.ReadTextFile(path));
+
+                Tools.WriteBytes(path, new byte[] { 1, 2 });
+                Tools.AppendBytes(path, new byte[] { 3 });
+                Assert.Equal(new byte[] { 1, 2 }, Tools.ReadBytes(path, 2));
+                Assert.Equal(new byte[] { 1, 2, 3 }, Tools.ReadBytes(path));
+                Assert.Empty(Tools.ReadBytes(path + ".missing"));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
         public class DumpNode
         {
             public int Id = 7;
