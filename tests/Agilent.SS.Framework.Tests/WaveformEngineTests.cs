@@ -160,6 +160,47 @@ namespace Agilent.SS.Framework.Tests
             Assert.False(cdf.StringToDBm("3 mdBm", 0, out v));
         }
 
+        /// <summary>The caller's secure export: here the sample bytes of the waveform, unencrypted.</summary>
+        private class PlainExport : ExportServiceBase
+        {
+            public override void Export(Waveform waveform)
+            {
+                var data = new Complex[waveform.Length];
+                waveform.ReadBlock(0, data);
+                var bytes = new byte[data.Length * 4];
+                Function.ComplexArrayToWaveform(data, 0, bytes, 0, data.Length, 1);
+                File.WriteAllBytes(waveform.OutputFileName, bytes);
+            }
+        }
+
+        [Fact]
+        public void PlaySmallWaveform64ExportsSecurelyAndDownloadsToTheAwg()
+        {
+            var awgSettings = new InstrumentSettings { Model = "M8190A" };
+            awgSettings.Set(":TRAC1:DWID=WPR");
+            awgSettings.Set(":TRAC2:DWID=WPR");
+            awgSettings.Set(":INST:COUP:STAT=0");
+            var awgServer = new ScpiServer(awgSettings);
+            awgServer.Start();
+            GlobalSettings.Instance.AddService(typeof(ExportServiceBase), new PlainExport());
+            try
+            {
+                using (var awg = new AxieAwg(awgServer.VisaAddress))
+                {
+                    SmallWaveform.PlaySmallWaveform64("play", new[] { new Complex(0.5, 0), new Complex(0, -0.5) }, new byte[2], awg, "lic", 1e9);
+                    awg.Query("*OPC?");
+                }
+
+                Assert.Equal(new byte[] { 0x3F, 0xFF, 0, 0, 0, 0, 0xC0, 0x01 }, awgServer.TraceData(1));
+                Assert.Contains(awgServer.Received, c => c.StartsWith("MMEM:DATA \"SignalStudioWaveform\",", StringComparison.Ordinal));
+            }
+            finally
+            {
+                GlobalSettings.Instance.AddService(typeof(ExportServiceBase), null);
+                awgServer.Stop();
+            }
+        }
+
         private SignalGenerator Connect()
         {
             var resource = new HardwareResource { Address = this.server.VisaAddress };
