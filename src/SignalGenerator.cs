@@ -1673,7 +1673,7 @@ namespace Agilent.SS.Framework
 				if (this.InstrumentModelNumber == InstrumentModelNumber.M9383B)
                     Send(":SOUR:SIGNAL" + BasebandChannelAssignment + ":WAVeform:TRIG:TYPE " + s);
                 else if (!IsEsgPsg(this.InstrumentModelNumber))
-					Send(":SOUR:RAD:ARB:TRIG:TYPE " + s);
+					Send(":SOUR:ARB:TRIG:TYPE " + s);
 				else
 					Send(":SOUR:RAD:ARB:TRIG:TYPE " + s);
 			}
@@ -1738,7 +1738,7 @@ namespace Agilent.SS.Framework
 				if (this.InstrumentModelNumber == InstrumentModelNumber.M9383B)
                     Send(":SOUR:SIGNAL" + BasebandChannelAssignment + ":WAVeform:TRIG:SOUR " + s);
                 else if (!IsEsgPsg(this.InstrumentModelNumber))
-					Send(":SOUR:RAD:ARB:TRIG:SOUR " + s);
+					Send(":SOUR:ARB:TRIG:SOUR " + s);
 				else
 					Send(":SOUR:RAD:ARB:TRIG:SOUR " + s);
 			}

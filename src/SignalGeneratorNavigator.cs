@@ -41,7 +41,7 @@ namespace Agilent.SS.Framework
         /// </summary>
         private double frequency = 6e9;
         private double amplitude = -30.00;
-        private string relativeAmplitude = "-30";
+        private string relativeAmplitude = "0";
         private string basebandChannelAssignment = "1";
         private bool rfOutputEnabled = true;
         private bool iqAdjustmentsEnabled;
@@ -261,7 +261,7 @@ namespace Agilent.SS.Framework
             {
                 return this.basebandChannelAssignment;
             }
-            // Any int is accepted, including zero or negative numbers.
+            // Any string is accepted, including zero or negative numbers.
             set
             {
                 this.basebandChannelAssignment = value;

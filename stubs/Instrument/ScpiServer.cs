@@ -197,7 +197,8 @@ namespace InstrumentStandIn
         /// SCPI short form of a header, used as the key of the settings store: each node becomes its short
         /// form (the capitals of a mixed-case node, else the first four letters, three when the fourth is a
         /// vowel), suffix 1 is dropped, and so are the optional [:SOURce] root and trailing default nodes
-        /// ([:IMMediate], [:AMPLitude], [:CW], [:FIXed], [:STATe], :POWer[:LEVel]). ":SOURce:FREQuency:CW" → ":FREQ".
+        /// ([:IMMediate], [:AMPLitude], [:CW], [:FIXed], [:STATe], :POWer[:LEVel]); an :ARB subsystem at the root is
+        /// the [:RADio]:ARB one. ":SOURce:FREQuency:CW" → ":FREQ", ":SOUR:ARB:TRIG:TYPE" → ":RAD:ARB:TRIG:TYPE".
         /// </summary>
         public static string ShortForm(string header)
         {
@@ -211,6 +212,11 @@ namespace InstrumentStandIn
             if (nodes.Count > 1 && nodes[0] == "SOUR")
             {
                 nodes.RemoveAt(0);
+            }
+
+            if (nodes.Count > 1 && nodes[0] == "ARB")
+            {
+                nodes.Insert(0, "RAD");
             }
 
             string[] defaults = { "IMM", "AMPL", "CW", "FIX", "STAT" };

@@ -52,7 +52,7 @@ namespace Agilent.SS.Framework.Tests
         [Fact]
         public void AxieAwgPropertiesAndChannelControlUseTheInstrument()
         {
-            using (var server = Start("M8190A", "licenses=DUC, SEQ"))
+            using (var server = Start("M8190A", "licenses=DUC, SEQ", ":ARM:DEL1 MAX=1e-8"))
             using (var awg = new AxieAwg(server.VisaAddress))
             {
                 awg.Carrier1Frequency = 1e9 + 0.25;
@@ -67,6 +67,8 @@ namespace Agilent.SS.Framework.Tests
                 Assert.True(awg.Output2Enabled);
                 awg.Dac1Voltage = 0.5;
                 Assert.Equal(0.5, awg.Dac1Voltage);
+                awg.ArmDelay1 = 1;
+                Assert.Equal(1e-8, awg.ArmDelay1);
                 Assert.Equal("DUC,SEQ", awg.GetExternalOptions());
                 Assert.Equal(InstrumentModelNumber.M8190A, awg.InstrumentModelNumber);
                 Assert.Equal(InstrumentModelNumber.M8190A, AxieAwg.GetInstrumentType("M8195A"));

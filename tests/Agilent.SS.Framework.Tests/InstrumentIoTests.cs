@@ -41,8 +41,11 @@ namespace Agilent.SS.Framework.Tests
                 Assert.Equal("B.01.20", inst.GetFirmwareRevision());
                 Assert.Equal("UNB,503,651", inst.GetOptions());
                 Assert.Equal("+0,\"No error\"", inst.GetErrors());
+                inst.Close();
+                Assert.Equal("N5182B", inst.GetModel());
             }
 
+            Assert.Equal(2, this.server.ConnectionCount);
             Assert.Equal(":SOURce:FREQuency 1500000000", this.server.Received[0]);
             Assert.Equal(":MMEM:DATA \"WFM1:A\",#16", this.server.Received[4]);
         }
@@ -62,10 +65,12 @@ namespace Agilent.SS.Framework.Tests
         }
 
         [Fact]
-        public void QueryArray_NonBlockReply_LeavesNothingForTheNextQuery()
+        public void QueryArray_ReadsBlockAndNonBlockReplyLeavesNothingForTheNextQuery()
         {
+            this.server.PutFile("WFM1:Q", new byte[] { 65, 0x80 });
             using (var inst = new Instrument(this.server.VisaAddress))
             {
+                Assert.Equal("A\u0080", inst.QueryArray(":MEM:DATA? \"WFM1:Q\""));
                 inst.Send(":FREQ 2e9");
                 Assert.Equal(string.Empty, inst.QueryArray(":FREQ?"));
                 Assert.Equal("N5182B", inst.GetModel());

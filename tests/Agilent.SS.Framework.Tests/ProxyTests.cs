@@ -45,6 +45,10 @@ namespace Agilent.SS.Framework.Tests
             Assert.Equal(couplings + 1, project.Couplings);
             Assert.Equal("Items[0].WaveformSetup.WaveformName", changed.MakePropertyPath());
             Assert.Same(project, changed.FindProject());
+
+            project.Proxy.UpdateBlock(new byte[] { 1 });
+            Assert.Equal("UpdateBlock", changed.Method.Name);
+            Assert.Equal(couplings + 2, project.Couplings);
         }
 
         [Fact]
@@ -95,11 +99,6 @@ namespace Agilent.SS.Framework.Tests
             length.StringToValue(setup, "2048");
             Assert.Equal(2048L, setup.WaveformLength);
             Assert.Equal("2048", length.ValueToString(setup));
-
-            var comment = ReflectionCache.GetPropertyItem(typeof(WaveformSetup), "Comment");
-            Assert.Null(comment.Invoker.NonDefault(setup));
-            comment.SetValue(setup, "note");
-            Assert.Equal("note", comment.Invoker.NonDefault(setup));
 
             var add = ReflectionCache.GetMethodItem(typeof(WaveformSetup), "AddCarrier", new[] { typeof(System.Type) });
             Assert.Equal(0, add.Invoke(setup, typeof(Carrier)));

@@ -66,10 +66,43 @@ namespace Agilent.SS.Framework.Tests
         [Fact]
         public void MethodNode_TakesAndAnswersBlock()
         {
-            Start(new ArbProject(), 1);
+            ArbProject project = new ArbProject();
+            byte[] received = null;
+            // The host's hook on the [PostCall] method: it sees the block and may answer one.
+            project.ValueChanged += (sender, context) =>
+            {
+                if (context.Method.ReturnType == typeof(byte[]))
+                    context.ReturnValue = new byte[] { 65, 66 };
+                else
+                    received = (byte[])context.Parameter[0];
+            };
+            Start(project, 1);
 
             Assert.Null(engine.Execute(":RAD:RUI:BLOCk #15hello"));
-            Assert.Equal("#10", engine.Execute(":RAD:RUI:BLOCk?"));
+            Assert.Equal("hello", System.Text.Encoding.ASCII.GetString(received));
+            Assert.Equal("#12AB", engine.Execute(":RAD:RUI:BLOCk?"));
+        }
+
+        private class RangeProject : ArbProject
+        {
+            protected override void DoCouplings(MethodContext context)
+            {
+                WaveformSetup setup = ((ArbChannelSettings)Proxy.Items[0]).WaveformSetup;
+                context.SetScpiNodeNameAttribute(setup, "QuadratureAngleAdjustment",
+                    new ScpiNodeNameAttribute("QAADjustment") { Option = ScpiNameOption.RangeQueryEnabled });
+                context.SetScpiQueryRange(setup, "QuadratureAngleAdjustment", -90, 90);
+            }
+        }
+
+        [Fact]
+        public void RangeQuery_AnswersMinMaxAndActual()
+        {
+            Start(new RangeProject(), 1);
+
+            engine.Execute(":RAD1:WAV:ARB:QAAD 12.5");
+            Assert.Equal("+12.5", engine.Execute(":RAD1:WAV:ARB:QAAD?"));
+            Assert.Equal("+90", engine.Execute(":RAD1:WAV:ARB:QAAD? MAX"));
+            Assert.Equal("-90", engine.Execute(":RAD1:WAV:ARB:QAAD? MIN"));
         }
 
         private class RegisteringProject : ArbProject
@@ -105,16 +138,48 @@ namespace Agilent.SS.Framework.Tests
         }
 
         [Fact]
-        public void Refusals_ReadOnlyBadSuffixUnknownHeader()
+        public void Refusals_BadSuffixUnmappedSuffixUnknownHeader()
         {
-            ArbProject project = Start(new RegisteringProject(new[] { 0 }), 2);
-
-            engine.Execute(":RAD:WAV:ARB:LEN #H5");
-            Assert.Equal(0L, Waveform(project, 0).WaveformLength);
+            Start(new RegisteringProject(new[] { 0 }), 2);
 
             Assert.Equal(ScpiStatusNumber.HeaderSuffixOutOfRange, ErrorOf(() => engine.Execute(":RAD3:WAV:ARB:NAME?")));
             Assert.Equal(ScpiStatusNumber.SettingsConflict, ErrorOf(() => engine.Execute(":RAD2:WAV:ARB:NAME \"x\"")));
             Assert.Equal(ScpiStatusNumber.UndefinedHeader, ErrorOf(() => engine.Execute(":RAD:WAV:ARB:NAMES?")));
+        }
+
+        private class Publisher : MessagePublisherBase
+        {
+            public string Published;
+
+            protected override void PublishMessageWithSeverity(string message, int severity, string errName, int errNumber)
+            {
+                Published = errNumber + " " + message;
+            }
+        }
+
+        private class PublishingProvider : SettingProviderBase
+        {
+            public PublishingProvider(MessagePublisherBase publisher)
+            {
+                MessagePublisher = publisher;
+            }
+        }
+
+        [Fact]
+        public void ReadOnlyRefusal_IsPublishedWithItsStatus()
+        {
+            Publisher publisher = new Publisher();
+            AppInterceptor interceptor = new AppInterceptor { SettingsProvider = new PublishingProvider(publisher) };
+            AppSettings target = new AppSettings();
+            target.Items.Add(new ArbChannelSettings());
+            interceptor.RootTarget = target;
+            ScpiReflector scpi = new ScpiReflector { ScpiBuilder = new ScpiBuilder() };
+            scpi.BuildScpiTree(interceptor.GetProxy(target), "ARB");
+
+            engine.Execute(":RAD1:WAV:ARB:LEN #H5");
+
+            Assert.Equal(0L, ((ArbChannelSettings)target.Items[0]).WaveformSetup.WaveformLength);
+            Assert.Equal((int)ScpiStatusNumber.PropertyReadOnly + " Fail to modify Waveform Length.  The setting is read-only at this time", publisher.Published);
         }
     }
 }

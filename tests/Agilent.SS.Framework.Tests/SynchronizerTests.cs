@@ -118,6 +118,16 @@ namespace Agilent.SS.Framework.Tests
             Assert.Throws<InvalidInstrumentException>(() => Run(new RTSynchronizer("CUSTOM"), Start("N5182B", "E4438C")));
             Assert.Throws<InvalidInstrumentException>(() => Run(new LFSynchronizer(), Start("N5182B", "N5182B")));
             Assert.Throws<InvalidInstrumentException>(() => Run(new ArbSynchronizer(), Start("E6607C", "N5182B")));
+            Assert.Throws<InstrumentNotConnectedException>(() => new Checker().Run(new[] { new HardwareResource(), new HardwareResource() }));
+        }
+
+        /// <summary>A stand-in that answers *IDN? with fewer than four fields cannot be had; the check is called as a subclass would.</summary>
+        private sealed class Checker : ArbSynchronizer
+        {
+            public void Run(HardwareResource[] resources)
+            {
+                Check(resources);
+            }
         }
     }
 }
