@@ -1418,13 +1418,16 @@ namespace Agilent.SS.Framework
             if (m.Trace1DWidth == AxieAwgOutputDacWidth.WPRecision)
             {
                 m.Ch1DirectOutputMode = AxieAwgOutputDirectMode.Bits14;
+                m.Ch1OutputMode = AxieAwgOutputMode.Direct;
             }
             else if (m.Trace1DWidth == AxieAwgOutputDacWidth.WSPeed)
             {
                 m.Ch1DirectOutputMode = AxieAwgOutputDirectMode.Bits12;
+                m.Ch1OutputMode = AxieAwgOutputMode.Direct;
             }
             else
             {
+                m.Ch1OutputMode = AxieAwgOutputMode.Interpolated;
                 m.Carrier1Frequency = aw.Carrier1Frequency;
                 m.CarrierScale1 = aw.CarrierScale1;
                 // INTx widths map one to one onto InterpolatedMode; the direct-mode widths never
@@ -1449,13 +1452,16 @@ namespace Agilent.SS.Framework
             if (m.Trace2DWidth == AxieAwgOutputDacWidth.WPRecision)
             {
                 m.Ch2DirectOutputMode = AxieAwgOutputDirectMode.Bits14;
+                m.Ch2OutputMode = AxieAwgOutputMode.Direct;
             }
             else if (m.Trace2DWidth == AxieAwgOutputDacWidth.WSPeed)
             {
                 m.Ch2DirectOutputMode = AxieAwgOutputDirectMode.Bits12;
+                m.Ch2OutputMode = AxieAwgOutputMode.Direct;
             }
             else
             {
+                m.Ch2OutputMode = AxieAwgOutputMode.Interpolated;
                 m.Carrier2Frequency = aw.Carrier2Frequency;
                 m.CarrierScale2 = aw.CarrierScale2;
                 switch (m.Trace2DWidth)

@@ -191,7 +191,8 @@ namespace Agilent.SS.Framework
 		}
 
 		/// <summary>
-		/// Sets every writable property to its DefaultValueAttribute value, else to its PresetValueAttribute value.
+		/// Sets every writable property to its DefaultValueAttribute value, else to its PresetValueAttribute value,
+		/// in nested settings and collection items too.
 		/// </summary>
 		public static void PresetValue(object settings)
 		{
@@ -220,6 +221,20 @@ namespace Agilent.SS.Framework
 						value = Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
 				}
 				pd.SetValue(settings, value);
+			}
+
+			// Nested settings and collection items are preset as Project.InspectDefaultValue walks them;
+			// strings and instruments are skipped, because an instrument's getters query the device.
+			foreach (PropertyInfo pi in ReflectionCache.GetProperties(settings.GetType()))
+			{
+				if (pi.PropertyType == typeof(string) || pi.PropertyType.IsValueType || pi.GetIndexParameters().Length > 0) continue;
+				object value = pi.GetValue(settings, null);
+				var items = value as System.Collections.ICollection;
+				foreach (object item in items != null ? items.Cast<object>() : new[] { value })
+				{
+					if (item != null && item.GetType().IsClass && !(item is string) && !(item is Instrument))
+						PresetValue(item);
+				}
 			}
 		}
 

@@ -155,7 +155,8 @@ namespace Agilent.SS.Framework
             {
                 string itemNamePathOfParent = String.Join(".", itemNames.Take(itemNames.Length - 1).ToArray());
                 var instance = this.GetProperty(itemNamePathOfParent);
-                realInstance = instance;
+                // GetProperty wraps a parent that is not a MarshalByRefObject: the set goes to the wrapped value.
+                realInstance = instance is RemotingWrapper ? ((RemotingWrapper)instance).Value : instance;
                 itemNamePath = itemNames[itemNames.Length - 1];
             }
 

@@ -1107,8 +1107,10 @@ namespace Agilent.SS.Framework
             if (child == null)
                 return currentValue;
 
-            // Parse(Type) reads the child's text as T.
-            object value = child.Parse(typeof(T));
+            // The typed overload, e.g. Parse(element, int), keeps currentValue for text that is not a T;
+            // other types go through Parse(Type).
+            var typed = typeof(XElementExtensions).GetMethod("Parse", new[] { typeof(XElement), typeof(T) });
+            object value = typed != null ? typed.Invoke(null, new object[] { child, currentValue }) : child.Parse(typeof(T));
             return value == null ? currentValue : (T)value;
         }
 

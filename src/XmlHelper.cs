@@ -205,8 +205,10 @@ namespace Agilent.SS.Framework
                                 }
                                 else
                                 {
-                                    // Non-ASCII text is written without escaping, directly to the
+                                    // Non-ASCII text is escaped as above and written directly to the
                                     // stream, after the pending block bytes so the order is kept.
+                                    value = System.Security.SecurityElement.Escape(value);
+                                    byteCount = Encoding.UTF8.GetByteCount(value);
                                     if (byteCount > buffer.Length)
                                         buffer = new byte[byteCount];
                                     Encoding.UTF8.GetBytes(value, 0, value.Length, buffer, 0);

@@ -370,9 +370,14 @@ namespace Agilent.SS.Framework.Engine
                 buf[ix] = xor;
             }
 
-            // Unlike Generate, this path never inverts its output, even for register lengths with
-            // inv set.
             Array.Copy(buf, m_shift, sequence, 0, sequence.Length);
+            if (inv)
+            {
+                for (int ix = 0; ix < sequence.Length; ix++)
+                {
+                    sequence[ix] ^= 1;
+                }
+            }
             // The n bits right after the copied output become the next seed, keeping the stream
             // continuous across calls.
             Array.Copy(buf, m_shift + sequence.Length, m_seed, 0, n);

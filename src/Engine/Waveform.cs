@@ -517,6 +517,7 @@ namespace Agilent.SS.Framework.Engine
 						{
 							this.DoDownload(signalGenerator, file, this.InstrumentFileName, downloader);
 						}
+						success = true;
 					}
 					else
 					{

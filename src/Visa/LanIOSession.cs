@@ -148,6 +148,7 @@ namespace Agilent.SS.Framework.Visa
 				m_scpiOut.Close();
 			if (m_tcpClient != null)
 				m_tcpClient.Close();
+			m_tcpClient = null;
 
 			m_isConnected = false;
 		}

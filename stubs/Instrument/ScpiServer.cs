@@ -45,6 +45,8 @@ namespace InstrumentStandIn
     /// </summary>
     public partial class ScpiServer : IDisposable
     {
+        /// <summary>Models that answer a bare :MEM:CAT? in the PXIe form.</summary>
+        private static readonly string[] PxieModels = { "M9381A", "M9383A", "M9383B" };
         private readonly object sync = new object();
         private readonly List<string> received = new List<string>();
         private readonly List<string> errors = new List<string>();
@@ -329,6 +331,10 @@ namespace InstrumentStandIn
             catch (SocketException)
             {
             }
+            catch (NotSupportedException) when (!this.running)
+            {
+                // Stop() closed the connection between two reads.
+            }
             finally
             {
                 lock (this.sync) { this.clients.Remove(client); }
@@ -530,9 +536,6 @@ namespace InstrumentStandIn
                     return cmd.IsQuery ? Ascii("\"" + s.Licenses + "\"") : this.Undefined(cmd);
                 case "*OPC":
                     return cmd.IsQuery ? Ascii("1") : null;
-                case "*ESR":
-                case "*STB":
-                    return cmd.IsQuery ? Ascii("0") : null;
                 case "*RST":
                     this.Reset();
                     return null;
@@ -550,14 +553,17 @@ namespace InstrumentStandIn
                 case ":MEM:DATA":
                 case ":MMEM:DATA":
                     return this.Data(cmd);
-                case ":MEM:DATA:APP":
-                case ":MMEM:DATA:APP":
-                    return this.AppendData(cmd);
                 case ":MEM:DATA:BIT":
                     return this.Data(cmd); // 'name',<bit count>,<block>: the packed bits are stored
                 case ":MEM:FREE":
                     return cmd.IsQuery ? Ascii(this.FreeBytes().ToString(CultureInfo.InvariantCulture)) : this.Undefined(cmd);
                 case ":MEM:CAT":
+                    if (cmd.IsQuery && cmd.Arguments.Length == 0 && PxieModels.Contains(s.Model))
+                    {
+                        return this.PxieCatalog();
+                    }
+
+                    return cmd.IsQuery ? this.Catalog(Unquote(cmd.Arguments)) : this.Undefined(cmd);
                 case ":MMEM:CAT":
                     return cmd.IsQuery ? this.Catalog(Unquote(cmd.Arguments)) : this.Undefined(cmd);
                 case ":MEM:DEL":
@@ -675,26 +681,6 @@ namespace InstrumentStandIn
             return null;
         }
 
-        /// <summary>:MEM:DATA:APP 'name',&lt;block&gt; adds the block to the end of the file (a new file if missing).</summary>
-        private byte[] AppendData(ScpiCommandLine cmd)
-        {
-            int comma = cmd.Arguments.IndexOf(',');
-            if (cmd.IsQuery || cmd.Block == null || comma < 0)
-            {
-                this.PushError(-109, "Missing parameter");
-                return null;
-            }
-
-            string name = Unquote(cmd.Arguments.Substring(0, comma));
-            lock (this.sync)
-            {
-                byte[] old = this.GetFile(name) ?? new byte[0];
-                this.PutFile(name, old.Concat(cmd.Block).ToArray());
-            }
-
-            return null;
-        }
-
         private long FreeBytes()
         {
             lock (this.sync)
@@ -747,6 +733,20 @@ namespace InstrumentStandIn
                 }
 
                 return Ascii(used.ToString(CultureInfo.InvariantCulture) + "," + free.ToString(CultureInfo.InvariantCulture) + sb);
+            }
+        }
+
+        /// <summary>
+        /// A bare :MEM:CAT? of a PXIe module: text lines, the second "Memory Available: N Meg", where N Meg are
+        /// N * 10^6 / 8 bytes. A raw socket reader gets only the first line, so it carries the figure too.
+        /// </summary>
+        private byte[] PxieCatalog()
+        {
+            lock (this.sync)
+            {
+                string meg = (this.FreeBytes() * 8 / 1e6).ToString("0.######", CultureInfo.InvariantCulture) + " Meg";
+                int files = this.memory.Values.Sum(d => d.Count);
+                return Ascii(files.ToString(CultureInfo.InvariantCulture) + " files, " + meg + " free\r\nMemory Available: " + meg);
             }
         }
 

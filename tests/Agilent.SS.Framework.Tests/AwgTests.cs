@@ -109,6 +109,15 @@ namespace Agilent.SS.Framework.Tests
 
                 var back = new AxieAwgSettings();
                 awg.UpdateModelFromInstrument(back);
+                Assert.Equal(AxieAwgOutputMode.Interpolated, back.Ch1OutputMode);
+                using (var second = Start("M8190A"))
+                using (var awg2 = new AxieAwg(second.VisaAddress))
+                {
+                    awg2.UpdateModelToInstrument(back);
+                    Sync(awg2);
+                    Assert.Equal("INTX48", second.GetValue(":TRAC2:DWID"));
+                }
+
                 Assert.Equal(2e9, back.Carrier2Frequency);
                 Assert.Equal(AxieAwgOutputRoute.DC, back.Output1Route);
                 Assert.Equal(AxieAwgDacFormat.RZ, back.Dac1Format);

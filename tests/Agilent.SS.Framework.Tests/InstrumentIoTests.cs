@@ -183,6 +183,14 @@ namespace Agilent.SS.Framework.Tests
             Assert.False(conn.SendCmdsToESG(":FREQ 1e9"));
             Assert.Equal(1, errors);
             Assert.False(conn.OnLine);
+
+            conn.OnLine = true;
+            conn.SendCmdsToESG_LongTO(new[] { ":FREQ 1e9" });
+            Assert.False(conn.OnLine);
+            conn.OnLine = true;
+            Assert.False(conn.SendIEEEblock(":MEM:DATA \"WFM1:B\",", new byte[] { 1 }));
+            Assert.Equal(3, errors);
+            Assert.False(conn.OnLine);
         }
 
         [Fact]

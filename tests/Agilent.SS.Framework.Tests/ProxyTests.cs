@@ -122,7 +122,12 @@ namespace Agilent.SS.Framework.Tests
             project.GuiTreeRefreshRequired += (s, c) => refreshes++;
             project.ResetChannel(5);
             Assert.Equal(0, refreshes);
+            var setup = ((ArbChannelSettings)project.Proxy.Items[1]).WaveformSetup;
+            setup.Comment = "changed";
+            setup.IQGainBalance = 2;
             project.ResetChannel(1);
+            Assert.Equal("", setup.Comment);
+            Assert.Equal(0.0, setup.IQGainBalance);
             project.Refresh();
             Assert.Equal(2, refreshes);
 

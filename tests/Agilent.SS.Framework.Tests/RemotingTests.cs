@@ -72,6 +72,11 @@ namespace Agilent.SS.Framework.Tests
             var local = new WaveformSetup();
             loader.Wrap(local).SetProperty("Comment", "set remotely");
             Assert.Equal("set remotely", local.Comment);
+            var serialization = new SerializationSettings { MethodContext = new MethodContext() };
+            var wrapped = new RemotingWrapper();
+            wrapped.Initialize(serialization);
+            wrapped.SetProperty("MethodContext.IsReturnValueModified", true);
+            Assert.True(serialization.MethodContext.IsReturnValueModified);
 
             loader.Unload();
             Assert.Throws<AppDomainUnloadedException>(() => wrapper.GetProperty("WaveformName"));

@@ -20,6 +20,7 @@ namespace Agilent.SS.Framework.Tests
             var first = (ArbChannelSettings)app.Items[0];
             first.WaveformSetup.WaveformName = "A<&>\"\u00e9";
             first.WaveformSetup.MirrorSpectrum = true;
+            first.WaveformSetup.Comment = "Kanal \u00fc <2> & Co";
             first.WaveformSetup.Carrier.Add(new Carrier { FrequencyOffset = 1.5e6, State = true });
             ((ArbChannelSettings)app.Items[1]).WaveformSetup.QuadratureAngleAdjustment = -2.25;
             ((SignalGeneratorNavigator)((ArbChannelSettings)app.Items[1]).HardwareSetup.Instruments[0]).Amplitude = -12.5;
@@ -143,6 +144,8 @@ namespace Agilent.SS.Framework.Tests
             var root = XElement.Parse("<r><A>7</A><B>x</B><B>y</B><C>Bin</C></r>");
             Assert.Equal(7, root.Parse(5, "A"));
             Assert.Equal(5, root.Parse(5, "Z"));
+            Assert.Equal(5, root.Parse(5, "B"));
+            Assert.Equal(2.5, root.Parse(2.5, "C"));
             Assert.Equal(7, root.Read("A", 0));
             Assert.Equal(7, root.Read("A", typeof(int)));
             Assert.Equal(DataFormat.Bin, root.FindSubElement("C").Parse(typeof(DataFormat)));

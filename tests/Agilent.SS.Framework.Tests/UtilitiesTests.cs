@@ -43,6 +43,9 @@ namespace Agilent.SS.Framework.Tests
             Assert.Equal(256, bits.Take(511).Count(b => b == 1));
             Assert.NotEqual(bits.Take(255), bits.Skip(255).Take(255));
 
+            // A register with inv set inverts a run shorter than its length too.
+            Assert.Equal(new PN(15).Generate(200).Take(10).ToArray(), new PN(15).Generate(10).ToArray());
+
             // The truncated form repeats its first 10 bits: 1111111110 1111111110 ...
             var truncated = new DataSourceTruncatedPN(9, true, 10);
             Assert.Equal(new byte[] { 0xFF, 0xBF, 0xEF, 0xFB, 0xFE }, truncated.GetByte(5).ToArray());

@@ -21,6 +21,17 @@ namespace Agilent.SS.Framework.Tests
         private readonly string dir = Path.Combine(Path.GetTempPath(), "wfm-test-" + Guid.NewGuid().ToString("N"));
         private readonly ScpiServer server;
 
+        /// <summary>A host's export service for secure waveforms; this one writes the plain form.</summary>
+        private class PlainExportService : ExportServiceBase
+        {
+            public override void Export(Waveform waveform)
+            {
+                waveform.IsSecure = false;
+                waveform.Export(waveform.OutputFileName);
+                waveform.IsSecure = true;
+            }
+        }
+
         public WaveformEngineTests()
         {
             Directory.CreateDirectory(this.dir);
@@ -216,6 +227,20 @@ namespace Agilent.SS.Framework.Tests
                 Assert.Equal(new byte[] { 0, 1, 0, 0 }, this.server.GetFile("MKR1:tone"));
                 Assert.Equal("tone", sg.QuerySelectedFileName());
                 Assert.Contains(1.0, progress);
+
+                // A secure waveform goes out through the export service that the host registers.
+                GlobalSettings.Instance.AddService(typeof(ExportServiceBase), new PlainExportService());
+                using (var secure = new SmallWaveform(4) { WaveformName = "sec" })
+                {
+                    secure.WriteBlock(0, Samples);
+                    DownloadItem secureItem = secure.CreateDownloadItem(sg);
+                    secureItem.Initialize();
+                    Assert.True(secureItem.Download(sg, downloader));
+                    sg.Query("*OPC?"); // the stand-in has handled everything sent before
+                    Assert.Equal(SampleBytes, this.server.GetFile("SWFM1:sec"));
+                }
+
+                GlobalSettings.Instance.AddService(typeof(ExportServiceBase), null);
 
                 // A bit file of '0'/'1' text, packed 8 bits a byte, with the bit count in the header.
                 string bitFile = Path.Combine(this.dir, "pattern");
