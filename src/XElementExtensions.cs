@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using System.Xml.Linq;
 using System.Collections.Generic;
 using System.Globalization;
@@ -1109,7 +1110,8 @@ namespace Agilent.SS.Framework
 
             // The typed overload, e.g. Parse(element, int), keeps currentValue for text that is not a T;
             // other types go through Parse(Type).
-            var typed = typeof(XElementExtensions).GetMethod("Parse", new[] { typeof(XElement), typeof(T) });
+            var typed = typeof(XElementExtensions).GetMethod("Parse", BindingFlags.Public | BindingFlags.Static | BindingFlags.ExactBinding,
+                null, new[] { typeof(XElement), typeof(T) }, null);
             object value = typed != null ? typed.Invoke(null, new object[] { child, currentValue }) : child.Parse(typeof(T));
             return value == null ? currentValue : (T)value;
         }

@@ -149,6 +149,7 @@ namespace Agilent.SS.Framework.Tests
             Assert.Equal(7, root.Read("A", 0));
             Assert.Equal(7, root.Read("A", typeof(int)));
             Assert.Equal(DataFormat.Bin, root.FindSubElement("C").Parse(typeof(DataFormat)));
+            Assert.Equal(DataFormat.Bin, root.Parse(DataFormat.Xml, "C"));
             Assert.Equal("y", root.FindSubElement("B 2").Value);
             Assert.Equal("x", root.FindSubElement(1).Value);
             Assert.Equal(4, root.Children().Count);
