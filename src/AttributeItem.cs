@@ -36,7 +36,7 @@ namespace Agilent.SS.Framework
             // base member.
             if (declaringType.IsSubclassOf(typeof(object)) && propertyInfo.CanRead)
             {
-                methodAttributes = propertyInfo.GetGetMethod().Attributes;
+                methodAttributes = propertyInfo.GetGetMethod(true).Attributes;
                 // Virtual without NewSlot means the getter overrides a base member; a new virtual
                 // slot hides the base instead, so the base attributes are not merged.
                 if ((methodAttributes & System.Reflection.MethodAttributes.Virtual) == System.Reflection.MethodAttributes.Virtual &&
