@@ -185,20 +185,20 @@ namespace Agilent.SS.Framework
             // default of plus or minus 10000 stays in place.
             double val = 0.0;
             // for channel 1
-            if (double.TryParse(Query(":OUTP1:DIOF? MIN"), out val))
+            if (double.TryParse(Query(":OUTP1:DIOF? MIN"), NumberStyles.Float, CultureInfo.InvariantCulture, out val))
             {
                 minDiffOffset1 = val;
             }
-            if (double.TryParse(Query(":OUTP1:DIOF? MAX"), out val))
+            if (double.TryParse(Query(":OUTP1:DIOF? MAX"), NumberStyles.Float, CultureInfo.InvariantCulture, out val))
             {
                 maxDiffOffset1 = val;
             }
             // for channel 2
-            if (double.TryParse(Query(":OUTP2:DIOF? MIN"), out val))
+            if (double.TryParse(Query(":OUTP2:DIOF? MIN"), NumberStyles.Float, CultureInfo.InvariantCulture, out val))
             {
                 minDiffOffset2 = val;
             }
-            if (double.TryParse(Query(":OUTP2:DIOF? MAX"), out val))
+            if (double.TryParse(Query(":OUTP2:DIOF? MAX"), NumberStyles.Float, CultureInfo.InvariantCulture, out val))
             {
                 maxDiffOffset2 = val;
             }
@@ -1476,22 +1476,22 @@ namespace Agilent.SS.Framework
             Dac1Voltage = Function.Clip(Dac1Voltage, 0.1, 0.7, 0.01);
             Dac2Voltage = Function.Clip(Dac2Voltage, 0.1, 0.7, 0.01);
 
-            // In interpolated mode, the direct-mode fields are editable and the interpolated
-            // fields are read-only. The flags are reversed otherwise. If either channel is
+            // In interpolated mode, the direct-mode fields are read-only and the interpolated
+            // fields are editable. The flags are reversed otherwise. If either channel is
             // interpolated, both channels are treated as interpolated.
             if (Ch1OutputMode == AxieAwgOutputMode.Interpolated || Ch2OutputMode == AxieAwgOutputMode.Interpolated)
-            {
-                context.SetReadOnly(this, "Ch1DirectOutputMode", false);
-                context.SetReadOnly(this, "Ch2DirectOutputMode", false);
-                context.SetReadOnly(this, "InterpolatedMode1", true);
-                context.SetReadOnly(this, "InterpolatedMode2", true);
-            }
-            else
             {
                 context.SetReadOnly(this, "Ch1DirectOutputMode", true);
                 context.SetReadOnly(this, "Ch2DirectOutputMode", true);
                 context.SetReadOnly(this, "InterpolatedMode1", false);
                 context.SetReadOnly(this, "InterpolatedMode2", false);
+            }
+            else
+            {
+                context.SetReadOnly(this, "Ch1DirectOutputMode", false);
+                context.SetReadOnly(this, "Ch2DirectOutputMode", false);
+                context.SetReadOnly(this, "InterpolatedMode1", true);
+                context.SetReadOnly(this, "InterpolatedMode2", true);
             }
         }
 
