@@ -246,8 +246,8 @@ namespace Agilent.SS.Framework
 			{
 				component = Owner;
 			}
-            // GetValue returning null throws here when DefaultValue is set.
-            return DefaultValue != null && !GetValue(component).Equals(DefaultValue);
+            // GetValue returning null counts as differing from a set DefaultValue.
+            return DefaultValue != null && !object.Equals(GetValue(component), DefaultValue);
 		}
 		#endregion
 	}
