@@ -476,9 +476,11 @@ namespace Agilent.SS.Framework
                 {
                     return MakeComplex(chars, ixSeperator, info, true);
                 }
-                // Otherwise the last '+' or '-' before the i/j is taken as the split, so an
-                // exponent sign in the imaginary part ("1e-3+2e-4i") wins over earlier signs.
+                // Otherwise the last '+' or '-' before the i/j that does not follow an exponent
+                // marker is taken as the split, so "1e-3+2e-4i" splits at the '+'.
                 ixSeperator = LastIndexOfAny(chars, new char[] { info.PositiveSign[0], info.NegativeSign[0] });
+                while (ixSeperator > 0 && (chars[ixSeperator - 1] == 'e' || chars[ixSeperator - 1] == 'E'))
+                    ixSeperator = LastIndexOfAny(SubCharArray(chars, 0, ixSeperator), new char[] { info.PositiveSign[0], info.NegativeSign[0] });
                 if (ixSeperator > ixIj)
                     ixSeperator = -1;
 
@@ -1099,6 +1101,8 @@ namespace Agilent.SS.Framework
                     return MakeComplexF(chars, ixSeperator, info, true);
                 }
                 ixSeperator = LastIndexOfAny(chars, new char[] { info.PositiveSign[0], info.NegativeSign[0] });
+                while (ixSeperator > 0 && (chars[ixSeperator - 1] == 'e' || chars[ixSeperator - 1] == 'E'))
+                    ixSeperator = LastIndexOfAny(SubCharArray(chars, 0, ixSeperator), new char[] { info.PositiveSign[0], info.NegativeSign[0] });
                 if (ixSeperator > ixIj)
                     ixSeperator = -1;
 
