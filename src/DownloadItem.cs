@@ -503,6 +503,14 @@ namespace Agilent.SS.Framework
             {
                 try
                 {
+                    Exception uploadError = null;
+                    bool uploadDone = false;
+                    client.UploadFileCompleted += (sender, e) =>
+                    {
+                        if (!e.Cancelled)
+                            uploadError = e.Error;
+                        uploadDone = true;
+                    };
                     client.UploadProgressChanged += (sender, e) =>
                     {
                         // Cancelling from the progress handler marks the download cancelled and
@@ -516,13 +524,16 @@ namespace Agilent.SS.Framework
                     client.UploadFileAsync(new Uri(address), "STOR", localFileName);
                     // Blocks until the async upload ends, so the WebClient is not disposed while
                     // it is still sending.
-                    while (client.IsBusy)
+                    while (client.IsBusy || !uploadDone)
                     {
                         Thread.Sleep(100);
                     }
+                    if (uploadError != null)
+                        throw new IOException(uploadError.Message, uploadError);
                 }
-                catch (System.Net.WebException)
+                catch (System.Net.WebException ex)
                 {
+                    throw new IOException(ex.Message, ex);
                 }
             }
         }
