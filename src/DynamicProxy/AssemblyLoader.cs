@@ -529,7 +529,7 @@ namespace Agilent.SS.Framework.DynamicProxy
             }
             else
             {
-                hasReturnValues = beforeMethods.Count > 0 || replaceMethods.Count > 0 || afterMethods.Count > 0;
+                hasReturnValues = beforeMethods.Count > 0 || replaceMethods.Count > 0 || afterMethods.Count > 0 || finallyMethods.Count > 0;
             }
 
 			// A context field is created only when hasReturnValues is true; every Invoke helper
@@ -755,11 +755,9 @@ namespace Agilent.SS.Framework.DynamicProxy
                 CodeArrayCreateExpression codeArray = new CodeArrayCreateExpression();
                 codeArray.CreateType = new CodeTypeReference(typeof(object));
                 // Out parameters are not yet assigned on entry, so their slot holds default(T)
-                // instead of reading the variable; Type.GetType on the trimmed name resolves only
-                // types in mscorlib or given with an assembly-qualified name, and returns null
-                // otherwise.
+                // instead of reading the variable; T is the element type of the by-ref type.
                 var ienExpression = from pi in itemParamInfos
-                                    select ((pi.IsOut) ? (new CodeDefaultValueExpression(new CodeTypeReference(Type.GetType(pi.ParameterType.ToString().Trim(new char[] { '&' }))))) : (new CodeVariableReferenceExpression(pi.Name)) as System.CodeDom.CodeExpression);
+                                    select ((pi.IsOut) ? (new CodeDefaultValueExpression(new CodeTypeReference(pi.ParameterType.IsByRef ? pi.ParameterType.GetElementType() : pi.ParameterType))) : (new CodeVariableReferenceExpression(pi.Name)) as System.CodeDom.CodeExpression);
                 CodeExpressionCollection codeExpress = new CodeExpressionCollection(ienExpression.ToArray());
                 codeArray.Initializers.AddRange(codeExpress);
                 condState.TrueStatements.Add(new CodeAssignStatement(new CodePropertyReferenceExpression(new CodeVariableReferenceExpression(methodContextField.Name), "Parameter"), codeArray));
@@ -780,7 +778,10 @@ namespace Agilent.SS.Framework.DynamicProxy
             CodeMethodInvokeExpression theMethodInvoke = new CodeMethodInvokeExpression(new CodeBaseReferenceExpression(), item.Name);
             foreach (ParameterInfo pi in itemParamInfos)
             {
-                theMethodInvoke.Parameters.Add(new CodeVariableReferenceExpression(pi.Name));
+                CodeExpression param = new CodeVariableReferenceExpression(pi.Name);
+                if (pi.ParameterType.IsByRef || pi.IsOut)
+                    param = new CodeDirectionExpression((pi.ParameterType.IsByRef && !pi.IsOut) ? FieldDirection.Ref : FieldDirection.Out, param);
+                theMethodInvoke.Parameters.Add(param);
             }
 
             // With a null interceptor the base implementation runs instead of the replacement.
@@ -937,9 +938,9 @@ namespace Agilent.SS.Framework.DynamicProxy
                     {
                         if (itemParameterInfos[i].ParameterType.IsByRef)
                         {
-                            Type type = Type.GetType(itemParameterInfos[i].ParameterType.ToString().Trim(new char[] { '&' }));
+                            Type type = itemParameterInfos[i].ParameterType.GetElementType();
                             // Values are read from Parameter by position and cast back to the
-                            // element type found by Type.GetType.
+                            // element type.
                             conditionalStatement.TrueStatements.Add(new CodeAssignStatement(new CodeVariableReferenceExpression(itemParameterInfos[i].Name), new CodeCastExpression(type, new CodeIndexerExpression(new CodePropertyReferenceExpression(new CodeVariableReferenceExpression(methodContextField.Name), "Parameter"), new CodePrimitiveExpression(i)))));
                         }
                     }
@@ -958,13 +959,12 @@ namespace Agilent.SS.Framework.DynamicProxy
             foreach (var pi in paramInfos)
             {
                 CodeExpression paramExp = new CodeTypeOfExpression(pi.ParameterType);
-                if (pi.IsOut || pi.ParameterType.IsByRef)
+                if (pi.ParameterType.IsByRef)
                 {
                     // By-ref types cannot be written with typeof in generated C#, so the generated
-                    // code resolves them by name at run time, e.g. Type.GetType("System.Int32&");
-                    // the name is not assembly-qualified, so this resolves only for types
-                    // Type.GetType can find from a plain name.
-                    paramExp = new CodeMethodInvokeExpression(new CodeMethodReferenceExpression(null, "Type.GetType"), new CodePrimitiveExpression(pi.ParameterType.ToString()));
+                    // code builds them from the element type at run time, e.g.
+                    // typeof(System.Int32).MakeByRefType().
+                    paramExp = new CodeMethodInvokeExpression(new CodeTypeOfExpression(pi.ParameterType.GetElementType()), "MakeByRefType");
                 }
                 codeTypeArrayExp.Initializers.Add(paramExp);
             }
