@@ -145,7 +145,7 @@ namespace Agilent.SS.Framework.DynamicProxy
             {
                 return this.GetProxyList(list, proxy);
             }
-            else if (returnType.IsClass && !returnType.Equals(typeof(string)) && this.IsMatch(returnType))
+            else if (returnValue != null && returnType.IsClass && !returnType.Equals(typeof(string)) && this.IsMatch(returnType))
             {
                 return this.GetProxy(returnValue, proxy);
             }
@@ -333,14 +333,13 @@ namespace Agilent.SS.Framework.DynamicProxy
                 }
 
                 // When the counts are equal, slots are updated in place and assigned only if they
-                // differ; otherwise the list is rebuilt. GetType is called on every element, so a
-                // null element throws.
+                // differ; otherwise the list is rebuilt. A null element is kept as it is.
                 if (proxyList.Count == targetList.Count)
                 {
                     for (int i = 0; i < targetList.Count; i++)
                     {
                         object item2 = targetList[i];
-                        if (this.IsMatch(item2.GetType()))
+                        if (item2 != null && this.IsMatch(item2.GetType()))
                         {
                             item2 = this.GetProxy(item2, parent);
                         }
@@ -353,7 +352,7 @@ namespace Agilent.SS.Framework.DynamicProxy
                     for(int i =0; i<targetList.Count; i++)
                     {
                         object item2 = targetList[i];
-                        if (this.IsMatch(item2.GetType()))
+                        if (item2 != null && this.IsMatch(item2.GetType()))
                         {
                             proxyList.Add(this.GetProxy(item2, parent));
                         }
@@ -441,6 +440,11 @@ namespace Agilent.SS.Framework.DynamicProxy
         /// </summary>
         static void RecursSetParent(object proxy, IProxyTargetProvider parent, ArrayList keptArrayList)
         {
+            RecursSetParent(proxy, parent, keptArrayList, new HashSet<object>());
+        }
+
+        private static void RecursSetParent(object proxy, IProxyTargetProvider parent, ArrayList keptArrayList, HashSet<object> visited)
+        {
             ICollection col = proxy as ICollection;
 
             if (col != null)
@@ -449,7 +453,7 @@ namespace Agilent.SS.Framework.DynamicProxy
                 if (proxy is Array && proxy.GetType().GetElementType().IsValueType) return;
                 if (keptArrayList != null) keptArrayList.Add(proxy);
                 foreach (object o in col) 
-                    RecursSetParent(o, parent, keptArrayList);
+                    RecursSetParent(o, parent, keptArrayList, visited);
             }
             else
             {
@@ -457,6 +461,7 @@ namespace Agilent.SS.Framework.DynamicProxy
                 if (prov == null) return;
                 ProxyInfo info = prov.ProxyContext as ProxyInfo;
                 if (info == null) return;
+                if (!visited.Add(proxy)) return;
                 info.ParentProxy = parent;
                 foreach (PropertyInfo pi in ReflectionCache.GetProperties(proxy.GetType()))
                 {
@@ -468,7 +473,7 @@ namespace Agilent.SS.Framework.DynamicProxy
                         // The walk descends only into property types that themselves expose
                         // properties.
                         if (infos.Length > 0)
-                            RecursSetParent(pi.GetValue(proxy, null), prov, keptArrayList);
+                            RecursSetParent(pi.GetValue(proxy, null), prov, keptArrayList, visited);
                     }
                 }
             }
