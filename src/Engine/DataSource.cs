@@ -154,6 +154,7 @@ namespace Agilent.SS.Framework.Engine
 			private set { fileName = value; }
 		}
 		private bool repeated = false;
+		private bool ownsStream = false;
 		#region data cache
 		private byte[] bufByte = new byte[0];		
 		#endregion
@@ -174,6 +175,7 @@ namespace Agilent.SS.Framework.Engine
 			
 			fs = new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read);
 			this.repeated = repeated;
+			ownsStream = true;
 			FileName = path;
 		}
 
@@ -254,7 +256,7 @@ namespace Agilent.SS.Framework.Engine
 		{
 			if (disposing)
 			{
-				if(fs != null)
+				if(fs != null && ownsStream)
 					fs.Close();
 			}
 			ixFile = 0;
