@@ -326,9 +326,9 @@ namespace Agilent.SS.Framework.Engine
                         int l2 = input.Length - l1;
                         // The tail of the input fills the front of the array from index 0 and the
                         // head wraps to the end, keeping input order from the first read.
-                        Array.Copy(input, 0, data, 0, l1);
+                        Array.Copy(input, l2, data, 0, l1);
                         ixOut = data.Length - l2;
-                        Array.Copy(input, l1, data, ixOut, l2);
+                        Array.Copy(input, 0, data, ixOut, l2);
                     }
                 }
 
