@@ -208,7 +208,7 @@ namespace Agilent.SS.Framework.Engine
 					byte[] byteSegment = new byte[Math.Min((int)(length << 2), 84984)];
 					Complex[] data = new Complex[byteSegment.Length / 4];
 
-					using (FileStream waveFile = IO.File.OpenWrite(this.OutputFileName))
+					using (FileStream waveFile = IO.File.Create(this.OutputFileName))
 					{
 						long offset = 0;
 						do
@@ -235,7 +235,7 @@ namespace Agilent.SS.Framework.Engine
 					// Export Marker
 					long length = this.Length;
 					byte[] byteSegment = new byte[Math.Min((int)(length << 2), 84984)];
-					using (FileStream markerFile = IO.File.OpenWrite(this.OutputMarkerFileName))
+					using (FileStream markerFile = IO.File.Create(this.OutputMarkerFileName))
 					{
 						long offset = 0;
 						do

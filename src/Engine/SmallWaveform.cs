@@ -211,7 +211,7 @@ namespace Agilent.SS.Framework.Engine
             }
 
             this.OutputFileName = outputfile;
-            // The directory must exist before either the export service or File.OpenWrite writes
+            // The directory must exist before either the export service or File.Create writes
             // the file.
             StaticMethods.CreateDirectory(Path.GetDirectoryName(outputfile));
 
@@ -264,7 +264,7 @@ namespace Agilent.SS.Framework.Engine
                     // which is 21246 samples.
                     var buffer = new byte[Math.Min(array.Length << 2, 84984)];
 
-                    using (FileStream stream = File.OpenWrite(this.OutputFileName))
+                    using (FileStream stream = File.Create(this.OutputFileName))
                     {
                         int resultIndex = 0;
 
@@ -291,7 +291,7 @@ namespace Agilent.SS.Framework.Engine
                     // chunk is shrunk the same way as in the sample loop.
                     var markers = new byte[Math.Min(array.Length, 84984)];
 
-                    using (FileStream stream = File.OpenWrite(this.OutputMarkerFileName))
+                    using (FileStream stream = File.Create(this.OutputMarkerFileName))
                     {
                         int resultIndex = 0;
 
