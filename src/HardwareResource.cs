@@ -112,9 +112,8 @@ namespace Agilent.SS.Framework {
         }
 
         public virtual void SetValue(string key, object value) {
-            // Dictionary.Add throws on a duplicate key; overwriting an existing value is not
-            // possible through this method.
-            data.Add(key, value);
+            // Assigning through the indexer adds a new key or overwrites an existing value.
+            data[key] = value;
         }
 
         /// <summary>
