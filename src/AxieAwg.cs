@@ -223,9 +223,9 @@ namespace Agilent.SS.Framework
                 long integerPart = System.Convert.ToInt64(value);
                 double fraction = value - integerPart;
                 if (fraction == 0)
-                    Send(":CARR1:FREQ " + value);
+                    Send(":CARR1:FREQ " + value.ToString(NumberFormatInfo.InvariantInfo));
                 else
-                    Send(":CARR1:FREQ " + integerPart + "," + fraction);
+                    Send(":CARR1:FREQ " + integerPart + "," + fraction.ToString(NumberFormatInfo.InvariantInfo));
             }
         }
 
@@ -270,9 +270,9 @@ namespace Agilent.SS.Framework
                 long integerPart = System.Convert.ToInt64(value);
                 double fraction = value - integerPart;
                 if (fraction == 0)
-                    Send(":CARR2:FREQ " + value);
+                    Send(":CARR2:FREQ " + value.ToString(NumberFormatInfo.InvariantInfo));
                 else
-                    Send(":CARR2:FREQ " + integerPart + "," + fraction);
+                    Send(":CARR2:FREQ " + integerPart + "," + fraction.ToString(NumberFormatInfo.InvariantInfo));
             }
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Diagnostics;
+using System.Globalization;
 using Agilent.SS.Framework.Visa;
 
 namespace Agilent.SS.Framework
@@ -59,7 +60,7 @@ namespace Agilent.SS.Framework
         public virtual double CarrierFrequency
         {
             get { return this.QueryNumber(":CARR:FREQ?"); }
-            set { this.Send(":CARR:FREQ " + value); }
+            set { this.Send(":CARR:FREQ " + value.ToString(CultureInfo.InvariantCulture)); }
         }
 
         /// <inheritdoc />
@@ -67,7 +68,7 @@ namespace Agilent.SS.Framework
         public virtual double SampleFrequency
         {
             get { return this.QueryNumber(":FREQ:RAST?"); }
-            set { this.Send(":FREQ:RAST " + value); }
+            set { this.Send(":FREQ:RAST " + value.ToString(CultureInfo.InvariantCulture)); }
         }
 
         /// <inheritdoc />
@@ -75,7 +76,7 @@ namespace Agilent.SS.Framework
         public virtual double Amplitude
         {
             get { return this.QueryNumber(":VOLT?"); }
-            set { this.Send(":VOLT " + value); }
+            set { this.Send(":VOLT " + value.ToString(CultureInfo.InvariantCulture)); }
         }
 
         /// <inheritdoc />
@@ -83,7 +84,7 @@ namespace Agilent.SS.Framework
         public virtual double CarrierScale
         {
             get { return this.QueryNumber(":CARR:SCAL?"); }
-            set { this.Send(":CARR:SCAL " + value); }
+            set { this.Send(":CARR:SCAL " + value.ToString(CultureInfo.InvariantCulture)); }
         }
 
         /// <inheritdoc />
@@ -91,7 +92,7 @@ namespace Agilent.SS.Framework
         public virtual double FirScale
         {
             get { return this.QueryNumber(":OUTP:FILT:FRAT:SCAL?"); }
-            set { this.Send("OUTP:FILT:FRAT:SCAL " + value); }
+            set { this.Send("OUTP:FILT:FRAT:SCAL " + value.ToString(CultureInfo.InvariantCulture)); }
         }
 
         /// <inheritdoc />
