@@ -197,6 +197,7 @@ namespace Agilent.SS.Framework
             // Every property is hidden first, and then only the ones listed are shown. A new
             // property stays hidden unless it is added here.
             context.SetGroupVisible(this, "", false);
+            context.SetVisible(this, "UseM8195FwDuc", true);
             context.SetVisible(this, "CarrierFrequency", true);
             // Carrier scale is shown only when the firmware DUC is in use.
             context.SetVisible(this, "CarrierScale", UseM8195FwDuc);
