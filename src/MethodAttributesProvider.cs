@@ -36,16 +36,19 @@ namespace Agilent.SS.Framework
         }
 
         /// <summary>
-        /// Entries are never removed; the dictionary is not locked, so concurrent first calls may
-        /// each build an item.
+        /// Entries are never removed; access to the dictionary is locked, so each item is built
+        /// once.
         /// </summary>
         internal AttributeItem GetAttributeItem(System.Reflection.MethodInfo methodInfo)
         {
-            if (dict.ContainsKey(methodInfo))
-                return dict[methodInfo];
-            AttributeItem attributeItem = new AttributeItem(methodInfo);
-            dict[methodInfo] = attributeItem;
-            return attributeItem;
+            lock (dict)
+            {
+                if (dict.ContainsKey(methodInfo))
+                    return dict[methodInfo];
+                AttributeItem attributeItem = new AttributeItem(methodInfo);
+                dict[methodInfo] = attributeItem;
+                return attributeItem;
+            }
         }
     }
 }
