@@ -804,13 +804,13 @@ namespace Agilent.SS.Framework
         [global::System.Reflection.Obfuscation(Exclude = true)]
         private static object ParsePropertyValue(object root, string[] propertyNames)
         {
-            // With no path segments the result is null, not the root itself.
+            // With no path segments the result is the root itself.
             if (root == null)
             {
                 throw new ArgumentNullException("root");
             }
 
-            object retVal = null;
+            object retVal = root;
             if (propertyNames != null && propertyNames.Length > 0)
             {
                 object current = root;
