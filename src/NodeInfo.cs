@@ -114,7 +114,7 @@ namespace Agilent.SS.Framework
 			}
 
 			//Make sure the type IList is last.
-			if (component is IList) return uiNode;
+			if (component == null || component is IList) return uiNode;
 
 			// Only reference-type, non-string, non-list properties are walked here; lists are
 			// handled after so they come last among the children.
@@ -298,6 +298,7 @@ namespace Agilent.SS.Framework
 		{
 			NodeInfo prevItem = Items[index];
 			((NodeInfo)prevItem).Parent = null;
+			item.Parent = parent;
 			base.SetItem(index, item);
 
 			item.Number = index;
