@@ -166,6 +166,7 @@ namespace Agilent.SS.Framework
             oldItem.Parent = null;
 
             // Replacing keeps the other positions, so only the new item needs its number and path.
+            item.Parent = m_parent;
             base.SetItem(index, item);
 
             item.Number = index;
