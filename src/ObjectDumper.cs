@@ -132,6 +132,7 @@ namespace Agilent.SS.Framework
 					{
 						FieldInfo f = m as FieldInfo;
 						PropertyInfo p = m as PropertyInfo;
+						if (p != null && (!p.CanRead || p.GetIndexParameters().Length > 0)) p = null;
 						if (f != null || p != null)
 						{
 							if (propWritten)
@@ -173,6 +174,7 @@ namespace Agilent.SS.Framework
 						{
 							FieldInfo f = m as FieldInfo;
 							PropertyInfo p = m as PropertyInfo;
+							if (p != null && (!p.CanRead || p.GetIndexParameters().Length > 0)) p = null;
 							if (f != null || p != null)
 							{
 								Type t = f != null ? f.FieldType : p.PropertyType;
