@@ -258,8 +258,8 @@ namespace Agilent.SS.Framework
         /// <param name="numberOfChannels"></param>
 		protected virtual void DoReset(int numberOfChannels)
 		{
-			// Adds channels to the existing items without clearing them, so calling Reset twice
-			// doubles the channel count.
+			// Existing channels are discarded first, then one item is added per channel.
+			target.Items.Clear();
 			for (int i=0; i < numberOfChannels; i++)
 			{
 				target.AddItem(typeof(Settings));
