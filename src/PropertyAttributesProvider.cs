@@ -35,16 +35,19 @@ namespace Agilent.SS.Framework
         }
 
         /// <summary>
-        /// Entries are never removed; the dictionary is not locked, so concurrent first calls may
-        /// each build an item.
+        /// Entries are never removed; the dictionary is locked, so concurrent first calls build a
+        /// single item.
         /// </summary>
         internal AttributeItem GetAttributeItem(System.Reflection.PropertyInfo propertyInfo)
         {
-            if (dict.ContainsKey(propertyInfo))
-                return dict[propertyInfo];
-            AttributeItem attributeItem = new AttributeItem(propertyInfo);
-            dict[propertyInfo] = attributeItem;
-            return attributeItem;
+            lock (dict)
+            {
+                if (dict.ContainsKey(propertyInfo))
+                    return dict[propertyInfo];
+                AttributeItem attributeItem = new AttributeItem(propertyInfo);
+                dict[propertyInfo] = attributeItem;
+                return attributeItem;
+            }
         }
     }
 }
