@@ -260,11 +260,15 @@ namespace Agilent.SS.Framework
                         {
                             continue;
                         }
+                        else if (this.CanThrowException)
+                        {
+                            // An out-of-tolerance float or double throws when CanThrowException
+                            // is set.
+                            throw new InvalidObjectException(string.Format(CultureInfo.InvariantCulture, "{0}.{1} has incorrect DefaultValueAttribute. The value is {2}, but the default value is {3}", type.Name, propInfo.Name, expected, actual));
+                        }
                         else
                         {
-                            // An out-of-tolerance float or double always throws, whatever
-                            // CanThrowException says.
-                            throw new InvalidObjectException(string.Format(CultureInfo.InvariantCulture, "{0}.{1} has incorrect DefaultValueAttribute. The value is {2}, but the default value is {3}", type.Name, propInfo.Name, expected, actual));
+                            return false;
                         }
                     }
                     else
@@ -281,9 +285,9 @@ namespace Agilent.SS.Framework
                 }
             }
 
-            // This re-check uses exact Equals, so a float or double that passed only within Delta
-            // makes the result false.
-            return testItems.All(pi => pi.Property.GetValue(obj, null).Equals(pi.CustomAttribute<DefaultValueAttribute>().Value));
+            // This re-check uses exact Equals for other types; a float or double was already
+            // checked within Delta above.
+            return testItems.All(pi => pi.Property.PropertyType == typeof(double) || pi.Property.PropertyType == typeof(float) || pi.Property.GetValue(obj, null).Equals(pi.CustomAttribute<DefaultValueAttribute>().Value));
         }
     }
 }
