@@ -132,9 +132,10 @@ namespace Agilent.SS.Framework
         /// <returns>String.</returns>
         public override string ValueToString(object target)
         {
-            // A null reference-type value throws NullReferenceException here, and ToString uses
-            // the current culture.
-            return this.getDelegate((T)target).ToString();
+            // A null reference-type value yields an empty string, and ToString uses the current
+            // culture.
+            TProperty value = this.getDelegate((T)target);
+            return value == null ? string.Empty : value.ToString();
         }
 
         /// <summary>
