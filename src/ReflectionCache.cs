@@ -106,7 +106,8 @@ namespace Agilent.SS.Framework
         /// </summary>
         private static object s_syncObject = new object();
 
-        private static Dictionary<Type, TypeItem> s_typeCache = new Dictionary<Type, TypeItem>();
+        // Replaced, never modified in place, so lock-free readers always see a complete dictionary.
+        private static volatile Dictionary<Type, TypeItem> s_typeCache = new Dictionary<Type, TypeItem>();
 
         /// <summary>
         /// Creates the instance.
@@ -407,7 +408,7 @@ namespace Agilent.SS.Framework
                         }
 
                         typeItem = new TypeItem(typeLookup);
-                        s_typeCache.Add(type, typeItem);
+                        s_typeCache = new Dictionary<Type, TypeItem>(s_typeCache) { { type, typeItem } };
                     }
                 }
             }
@@ -433,7 +434,7 @@ namespace Agilent.SS.Framework
                     }
 
                     typeItem = new TypeItem(typeLookup);
-                    s_typeCache.Add(type, typeItem);
+                    s_typeCache = new Dictionary<Type, TypeItem>(s_typeCache) { { type, typeItem } };
                 }
             }
 
