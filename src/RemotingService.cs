@@ -50,6 +50,8 @@ namespace Agilent.SS.Framework
 			}
 			catch
 			{
+				if (host != null) host.Abort();
+				host = null;
 				service = null;
 			}
 
@@ -99,7 +101,7 @@ namespace Agilent.SS.Framework
 						var asm = assemblies.FirstOrDefault(x => x.GetName().Name.Equals(array[1], StringComparison.OrdinalIgnoreCase));
 						if (asm != null)
 						{
-							t = asm.GetType(fullName);
+							t = asm.GetType(array[0]);
 						}
 					}
 				}
