@@ -65,9 +65,8 @@ namespace Agilent.SS.Framework.Scpi
                         if ((Attribute.Option & ScpiNameOption.RangeQueryEnabled) == ScpiNameOption.RangeQueryEnabled)
                         {
                             double dataElementValue = 0.0;
-                            // A state with no default makes DefaultValue null, and GetType on it
-                            // throws; any non-int default falls back to 0.
-                            if (defaultValue.GetType() == typeof(int))
+                            // A state with no default, or any non-int default, falls back to 0.
+                            if (defaultValue != null && defaultValue.GetType() == typeof(int))
                             {
                                 int intValue = (int)defaultValue;
                                 dataElementValue = intValue;
@@ -144,6 +143,7 @@ namespace Agilent.SS.Framework.Scpi
             nondecimalP = new ArbitraryAsciiResponse(nondecimalDE);
 
             CommandUIAction cu = PropertyInfo.CanWrite
+                && (Attribute.Option & ScpiNameOption.QueryOnly) != ScpiNameOption.QueryOnly
                 ? new CommandUIAction(new DictionaryActionCallback(CommandMethod))
                 : CommandUIAction.Empty;
             QueryUIAction qa = PropertyInfo.CanRead
@@ -161,8 +161,8 @@ namespace Agilent.SS.Framework.Scpi
                 null,
                 qa, new ScpiParameter[] { nondecimalP });
 
-            // Only the local is cleared here; the command has already been built with the original
-            // action.
+            // The command is built without the write action for query-only properties; the local
+            // is cleared as well.
             if ((Attribute.Option & ScpiNameOption.QueryOnly) == ScpiNameOption.QueryOnly)
                 cu = null;
 
