@@ -127,7 +127,7 @@ namespace Agilent.SS.Framework.Scpi
             }
             nondecimalDE = new StringDataElement(string.Empty);
             nondecimalP = new ArbitraryAsciiResponse(nondecimalDE);
-            CommandUIAction commandUiAction = PropertyInfo.CanWrite ? new CommandUIAction(new DictionaryActionCallback(CommandMethod)) : CommandUIAction.Empty;
+            CommandUIAction commandUiAction = PropertyInfo.CanWrite && (Attribute.Option & ScpiNameOption.QueryOnly) != ScpiNameOption.QueryOnly ? new CommandUIAction(new DictionaryActionCallback(CommandMethod)) : CommandUIAction.Empty;
             QueryUIAction queryUiAction = PropertyInfo.CanRead ? new QueryUIAction(new DictionaryActionCallback(QueryMethod)) : QueryUIAction.Empty;
             // The parameter expects an IScpiDouble element; if DataElement is not one, the cast
             // gives null.
