@@ -77,7 +77,7 @@ namespace Agilent.SS.Framework.Scpi
                             // The range-checked numeric element needs a double default. A default
                             // that is not an Int64, including a null default, starts the element
                             // at zero instead.
-                            if (defaultValue.GetType() == typeof(Int64))
+                            if (defaultValue != null && defaultValue.GetType() == typeof(Int64))
                             {
                                 Int64 value = (long)defaultValue;
                                 dValue = (double)value;
@@ -158,7 +158,7 @@ namespace Agilent.SS.Framework.Scpi
             nondecimalDE = new StringDataElement(String.Empty);
             nondecimalP = new ArbitraryAsciiResponse(nondecimalDE);
 
-            CommandUIAction commandUI = (this.PropertyInfo.CanWrite == true) ? new CommandUIAction(new DictionaryActionCallback(CommandMethod)) : CommandUIAction.Empty;
+            CommandUIAction commandUI = (this.PropertyInfo.CanWrite == true && (Attribute.Option & ScpiNameOption.QueryOnly) != ScpiNameOption.QueryOnly) ? new CommandUIAction(new DictionaryActionCallback(CommandMethod)) : CommandUIAction.Empty;
             QueryUIAction queryUI = (this.PropertyInfo.CanRead == true) ? new QueryUIAction(new DictionaryActionCallback(QueryMethod)) : QueryUIAction.Empty;
 
             // This cast requires Initialize to have produced a DoubleDataElement. The other
@@ -169,8 +169,8 @@ namespace Agilent.SS.Framework.Scpi
                 queryUI,
                 nondecimalP);
 
-            // Clears only the local variable after the command was already built into scpiCommand,
-            // so the node still gets the set command.
+            // Query-only properties already got an empty command action above; this clears only
+            // the local variable.
             if ((Attribute.Option & ScpiNameOption.QueryOnly) == ScpiNameOption.QueryOnly)
             {
                 commandUI = null;
@@ -314,7 +314,7 @@ namespace Agilent.SS.Framework.Scpi
                                 }
                                 else
                                 {
-                                    double maxValue = queryRangeAttribute == null ? Double.MaxValue : (double)queryRangeAttribute.MaxValue;
+                                    object maxValue = queryRangeAttribute == null ? (object)Int64.MaxValue : (double)queryRangeAttribute.MaxValue;
                                     customizeResult = GenerateCustomizeResult(maxValue);
                                 }
                             }
@@ -328,7 +328,7 @@ namespace Agilent.SS.Framework.Scpi
                                 }
                                 else
                                 {
-                                    double minValue = queryRangeAttribute == null ? Double.MinValue : (double)queryRangeAttribute.MinValue;
+                                    object minValue = queryRangeAttribute == null ? (object)Int64.MinValue : (double)queryRangeAttribute.MinValue;
                                     customizeResult = GenerateCustomizeResult(minValue);
                                 }
                             }
