@@ -72,9 +72,8 @@ namespace Agilent.SS.Framework.Scpi
                         if ((Attribute.Option & ScpiNameOption.RangeQueryEnabled) == ScpiNameOption.RangeQueryEnabled)
                         {
                             double dataElementValue = 0.0;
-                            // A state with no default makes DefaultValue null, and GetType on it
-                            // throws; any non-long default falls back to 0.
-                            if (defaultValue.GetType() == typeof(long))
+                            // A state with no default, or any non-long default, falls back to 0.
+                            if (defaultValue is long)
                             {
                                 long longValue = (long)defaultValue;
                                 dataElementValue = longValue;
@@ -148,7 +147,7 @@ namespace Agilent.SS.Framework.Scpi
             nondecimalDE = new StringDataElement("");
             nondecimalP = new ArbitraryAsciiResponse(nondecimalDE);
 
-            CommandUIAction cu = PropertyInfo.CanWrite
+            CommandUIAction cu = PropertyInfo.CanWrite && (Attribute.Option & ScpiNameOption.QueryOnly) != ScpiNameOption.QueryOnly
                ? new CommandUIAction(new DictionaryActionCallback(CommandMethod))
                : CommandUIAction.Empty;
             QueryUIAction qa = PropertyInfo.CanRead
