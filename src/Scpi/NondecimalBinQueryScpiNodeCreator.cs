@@ -153,15 +153,13 @@ namespace Agilent.SS.Framework.Scpi
             // implement IScpiInt32 the cast gives null.
             ScpiParameter parameter = new ScpiNumericParameter<int>(DataElement as IScpiInt32);
 
-            var a = new ScpiCommand(new ScpiParameter[] { parameter }, commandUiAction);
-
-            // This query is replaced below when the parameter is a ScpiNumericParameter<int>,
-            // which it always is here.
-            var b = new ScpiQuery(new ScpiParameter[] { EnumParameter }, queryUiAction, new ScpiParameter[] { nondecimalP });
-
             // disable the command if any
             if ((Attribute.Option & ScpiNameOption.QueryOnly) == ScpiNameOption.QueryOnly)
-                commandUiAction = null;
+                commandUiAction = CommandUIAction.Empty;
+
+            var a = new ScpiCommand(new ScpiParameter[] { parameter }, commandUiAction);
+
+            var b = new ScpiQuery(new ScpiParameter[] { EnumParameter }, queryUiAction, new ScpiParameter[] { nondecimalP });
 
             if (parameter is DecimalNumericParameter dnp)
             {
@@ -170,9 +168,8 @@ namespace Agilent.SS.Framework.Scpi
 
             if (parameter is ScpiNumericParameter<int> scpiParam)
             {
-                // The min/max query built by the parameter replaces the hand-built query, so the
-                // node gets the parameter's own query.
-                b = scpiParam.CreateMinMaxQuery();
+                // The hand-built query is kept, so the answer is the binary text written by
+                // QueryMethod.
                 scpiParam.AlwaysAddSignPrefix = Attribute.AlwaysAddSignPrefix;
                 scpiParam.DefaultEnabled = (Attribute.Option & ScpiNameOption.DefaultEnabled) == ScpiNameOption.DefaultEnabled;
             }
