@@ -116,7 +116,7 @@ namespace Agilent.SS.Framework.Scpi
             // text can be returned as is.
             nondecimalDE = new StringDataElement(string.Empty);
             nondecimalP = new ArbitraryAsciiResponse(nondecimalDE);
-            CommandUIAction setAction = this.PropertyInfo.CanWrite ? new CommandUIAction(new DictionaryActionCallback(this.CommandMethod)) : CommandUIAction.Empty;
+            CommandUIAction setAction = this.PropertyInfo.CanWrite && (Attribute.Option & ScpiNameOption.QueryOnly) != ScpiNameOption.QueryOnly ? new CommandUIAction(new DictionaryActionCallback(this.CommandMethod)) : CommandUIAction.Empty;
             QueryUIAction getAction = this.PropertyInfo.CanRead ? new QueryUIAction(new DictionaryActionCallback(this.QueryMethod)) : QueryUIAction.Empty;
 
             // The command parameter assumes the data element is an Int32 element, whatever the
@@ -136,9 +136,8 @@ namespace Agilent.SS.Framework.Scpi
             ScpiNumericParameter<int> parameterInt = param1 as ScpiNumericParameter<int>;
             if (parameterInt != null)
             {
-                // This replaces the query built above, so the hex response and the enum parameter
-                // are not part of the query that is registered.
-                query = parameterInt.CreateMinMaxQuery();
+                // The query built above is kept, so the hex response and the enum parameter
+                // are part of the query that is registered.
                 parameterInt.AlwaysAddSignPrefix = Attribute.AlwaysAddSignPrefix;
                 parameterInt.DefaultEnabled = (Attribute.Option & ScpiNameOption.DefaultEnabled) == ScpiNameOption.DefaultEnabled;
             }
