@@ -19,12 +19,13 @@ namespace Agilent.SS.Framework.Scpi
         private Dictionary<string, Delegate> queryCallbackDict = new Dictionary<string, Delegate>();
 
         private bool isScpiTreeNeedToChange = false;
+        private List<string> removedScpiNames = new List<string>();
 
         private ScpiCallBackController()
         {
             this.scpi = new ScpiReflector();
-            // Without a SCPI engine no builder or tree hook is set, and BuildScpiTree would then
-            // fail on a null builder once a change is pending.
+            // Without a SCPI engine no builder or tree hook is set, and BuildScpiTree then skips
+            // the rebuild.
             if (InstrumentApplicationBase.ApplicationScpiEngine != null)
             {
                 this.scpi.ScpiBuilder = new ScpiBuilder();
@@ -41,18 +42,22 @@ namespace Agilent.SS.Framework.Scpi
         }
         public void BuildScpiTree()
         {
-            // Skips the rebuild unless a callback was added or removed since the last build.
-            if (!this.isScpiTreeNeedToChange)
+            // Skips the rebuild unless a callback was added or removed since the last build, or
+            // when no builder is set.
+            if (!this.isScpiTreeNeedToChange || this.scpi.ScpiBuilder == null)
                 return;
             // Removes every currently registered name before reflecting again so nodes are not
-            // added twice; names removed from the dictionaries earlier are not removed here.
+            // added twice; names removed from the dictionaries earlier are removed here too.
             this.scpi.ScpiBuilder.Do(builder =>
                 {
+                    foreach (var name in removedScpiNames)
+                        ScpiBuilder.RemoveNode(name);
                     foreach (var pair in commandCallbackDict)
                         ScpiBuilder.RemoveNode(pair.Key);
                     foreach (var pair in queryCallbackDict)
                         ScpiBuilder.RemoveNode(pair.Key);
                 });
+            removedScpiNames.Clear();
 
             this.scpi.BuildScpiTree(new object(), typeof(ScpiCallBackController).ToString());
             // Cleared only after a successful build, so a throw leaves the rebuild pending.
@@ -110,6 +115,7 @@ namespace Agilent.SS.Framework.Scpi
                 if (commandCallbackDict.ContainsKey(command))
                 {
                     commandCallbackDict.Remove(command);
+                    removedScpiNames.Add(command);
                     this.isScpiTreeNeedToChange = true;
                 }
                 return;
@@ -139,6 +145,7 @@ namespace Agilent.SS.Framework.Scpi
                 if (queryCallbackDict.ContainsKey(query))
                 {
                     queryCallbackDict.Remove(query);
+                    removedScpiNames.Add(query);
                     this.isScpiTreeNeedToChange = true;
                 }
                 return;
