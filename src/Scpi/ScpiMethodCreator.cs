@@ -218,10 +218,9 @@ namespace Agilent.SS.Framework.Scpi
                 UnitDescriptionAttribute unitDescAttr = methodInfo.CustomAttribute<UnitDescriptionAttribute>();
                 if (unitDescAttr != null)
                 {
-                    // A null ReturnUnit would throw here. An attribute with no return unit must
-                    // still supply one, or units must be disabled.
+                    // A missing ReturnUnit falls back to an element built from the return type.
                     UnitProvider unitProvider = unitDescAttr.ReturnUnit as UnitProvider;
-                    DataElement unitDE = unitProvider.Value;
+                    DataElement unitDE = unitProvider?.Value;
                     if (unitDE != null)
                         return unitDE;
                 }
@@ -299,9 +298,8 @@ namespace Agilent.SS.Framework.Scpi
                 {
                     if (messagePublisher != null)
                     {
-                        // The finally block sets the session to sessionId, not null as the query
-                        // path does.
-                        messagePublisher.Session = sessionId;
+                        // The session is cleared once the command finishes, as the query path does.
+                        messagePublisher.Session = null;
                     }
                 }
             }
