@@ -591,11 +591,11 @@ namespace Agilent.SS.Framework.Scpi
 					int suffixNumber = ScpiBuilder.ExtractSuffixValue(scpiName);
 					if (suffixNumber >= 0)
 					{
-						// Unlike AddSuffixMapping, this lookup uses the name as given, brackets
-						// not stripped.
-						if (suffixMappingDict.ContainsKey(scpiName))
+						// Like AddSuffixMapping, this lookup strips the optional brackets from
+						// the name.
+						int[] mapping = FindSuffixMapping(scpiName);
+						if (mapping != null)
 						{
-							int[] mapping = suffixMappingDict[scpiName];
 							// With a mapping, the result is the position of suffix-1 in the table;
 							// e.g. mapping {2,0,1} and suffix 1 give index 1, and a value not
 							// listed gives -1.
