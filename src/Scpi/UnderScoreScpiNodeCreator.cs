@@ -24,8 +24,9 @@ namespace Agilent.SS.Framework.Scpi
             // MakeScpiNode must run before any query.
             this.nondecimalDE = new StringDataElement(string.Empty);
             this.nondecimalP = new ArbitraryAsciiResponse(this.nondecimalDE);
-            // A read-only property gets CommandUIAction.Empty, so no set callback is wired.
-            CommandUIAction command = (base.PropertyInfo.CanWrite) ? new CommandUIAction(new DictionaryActionCallback(this.CommandMethod), null, new IScpiSetting[0]) : CommandUIAction.Empty;
+            // A read-only or query-only property gets CommandUIAction.Empty, so no set callback is
+            // wired.
+            CommandUIAction command = (base.PropertyInfo.CanWrite && (Attribute.Option & ScpiNameOption.QueryOnly) != ScpiNameOption.QueryOnly) ? new CommandUIAction(new DictionaryActionCallback(this.CommandMethod), null, new IScpiSetting[0]) : CommandUIAction.Empty;
             
             // Casting DataElement to EnumDataElement throws if the property's element is not an
             // enum element.
@@ -37,8 +38,8 @@ namespace Agilent.SS.Framework.Scpi
             // The created command and query are not used below; the node is built from cmd and q.
             ScpiNodeCreator.CreateParameters(new DataElement[] { base.DataElement }, command, query, out createdCommand, out createdQuery);
 
-            // This clears only the local command after cmd already captured it, so cmd is
-            // unchanged.
+            // Query-only properties already got an empty command action above; this clears only
+            // the local command.
             if ((Attribute.Option & ScpiNameOption.QueryOnly) == ScpiNameOption.QueryOnly)
                 command = null;      
 
