@@ -1181,9 +1181,7 @@ namespace Agilent.SS.Framework
 						switch (value)
 						{
 							case IQModFilter.Bw2_1MHz:
-								// The double is appended with the current culture's formatting. A
-								// culture that uses a decimal comma would produce "2,1E+06".
-								str += 2.1e6;
+								str += 2.1e6.ToString(CultureInfo.InvariantCulture);
 								break;
 							case IQModFilter.Bw40MHz:
 								str += 40e6;
@@ -1230,11 +1228,11 @@ namespace Agilent.SS.Framework
 				if (Instrument.IsEsgPsg(this.InstrumentModelNumber))
 				{
 					string s = Query(":SOUR:RAD:ARB:IQ:EXT:FILTER:AUTO?");
-					// A request for Auto when Auto is already on falls through to the else branch.
-					// That branch turns Auto off and sets the through filter.
-					if ((value == IQOutputFilter.Auto) && (s!="1"))
+					// A request for Auto when Auto is already on sends nothing.
+					if (value == IQOutputFilter.Auto)
 					{
-						this.Send(":SOUR:RAD:ARB:IQ:EXT:FILTER:AUTO ON");
+						if (s != "1")
+							this.Send(":SOUR:RAD:ARB:IQ:EXT:FILTER:AUTO ON");
 					}
 					else
 					{
@@ -2973,7 +2971,7 @@ namespace Agilent.SS.Framework
 				// RMS is computed on the host from the same bytes just sent, so the header matches
 				// the data.
 				double rms = Function.CalculateRms(array, (byte[])null, 0);
-				this.Send(":SOURce:RADio:ARB:HEADER:RMS '" + name + "', " + rms);
+				this.Send(":SOURce:RADio:ARB:HEADER:RMS '" + name + "', " + rms.ToString(CultureInfo.InvariantCulture));
 				this.Send(":SOURce:RADio:ARB:WAV '" + name + "'");
 			}
 		}
