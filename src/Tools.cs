@@ -28,7 +28,7 @@ namespace Agilent.SS.Framework
             if (action == null)
                 return;
 
-            IEnumerable collection = value as IEnumerable;
+            IEnumerable collection = value is string ? null : value as IEnumerable;
             if (collection != null)
             {
 				Array arrayObj = value as Array;
@@ -121,11 +121,15 @@ namespace Agilent.SS.Framework
 				// array the type name has two commas.
 				string fullName = data.GetType().ToString();
 				int insertPos = 0;
-				// Finds the (order[current]+1)-th comma in the type name; the header index is
-				// inserted at that position.
+				// Finds the (order[current]+1)-th comma in the type name, or the closing bracket for
+				// the last dimension; the header index is inserted at that position.
 				for (int i = 0; i < order[current] + 1; i++)
 				{
 					insertPos = fullName.IndexOf(",", insertPos + 1, StringComparison.Ordinal);
+				}
+				if (insertPos < 0)
+				{
+					insertPos = fullName.LastIndexOf(']');
 				}
 				for (int i = 0; i < data.GetLength(order[current]); i++)
 				{
@@ -188,8 +192,8 @@ namespace Agilent.SS.Framework
 				if (length <= 0)
 				{
 					// A length of zero or less shows the common length of both lists counted from
-					// index 0, even when start offsets are given.
-					length = Math.Min(one.Count, two.Count);
+					// their start offsets.
+					length = Math.Min(one.Count - firstIndex, two.Count - secondIndex);
 				}
 				for (int i = 0; i < length; i++)
 				{
