@@ -616,7 +616,7 @@ namespace Agilent.SS.Framework
             if (xmlPropertyDictionary == null && (Bits & TypeBits.XmlPropertyDictionaryInitialized) != TypeBits.XmlPropertyDictionaryInitialized)
             {
                 // do not serialize (getonly or setonly) or XmlIgnore attributes
-                xmlPropertyDictionary = GetPropertyItems().Where(pi => (pi.Bits & PropertyBits.XmlElement) == PropertyBits.XmlElement).ToDictionary(pi => pi.Property.Name);
+                xmlPropertyDictionary = GetPropertyItems().Where(pi => (pi.Bits & (PropertyBits.CanRead | PropertyBits.CanWrite | PropertyBits.XmlIgnore | PropertyBits.XmlElement)) == (PropertyBits.CanReadWrite | PropertyBits.XmlElement)).ToDictionary(pi => { var xe = pi.CustomAttribute<System.Xml.Serialization.XmlElementAttribute>(); return xe != null && !string.IsNullOrEmpty(xe.ElementName) ? xe.ElementName : pi.Property.Name; });
                 Bits |= TypeBits.XmlPropertyDictionaryInitialized;
             }
 
