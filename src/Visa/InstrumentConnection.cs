@@ -314,6 +314,7 @@ namespace Agilent.SS.Framework.Visa
             catch (System.Exception)
             {
                 ioErrorFlag = true;
+                m_CloseIoConnection();
             }
             finally
             {
@@ -359,6 +360,7 @@ namespace Agilent.SS.Framework.Visa
             catch (System.Exception)
             {
                 ioErrorFlag = true;
+                m_CloseIoConnection();
             }
             finally
             {
@@ -408,6 +410,7 @@ namespace Agilent.SS.Framework.Visa
             catch (System.Exception)
             {
                 ioErrorFlag = true;
+                m_CloseIoConnection();
             }
             finally
             {
@@ -453,6 +456,7 @@ namespace Agilent.SS.Framework.Visa
             catch (System.Exception)
             {
                 ioErrorFlag = true;
+                m_CloseIoConnection();
             }
             finally
             {
@@ -508,6 +512,7 @@ namespace Agilent.SS.Framework.Visa
             catch (System.Exception)
             {
                 ioErrorFlag = true;
+                m_CloseIoConnection();
             }
             finally
             {
@@ -545,6 +550,7 @@ namespace Agilent.SS.Framework.Visa
             catch (System.Exception)
             {
                 ioErrorFlag = true;
+                m_CloseIoConnection();
             }
             finally
             {
