@@ -215,8 +215,10 @@ namespace Agilent.SS.Framework.Visa
             while (leftover > 0)
             {
                 uint retCount;
-                // Each pass sends the whole buffer from the start, not only the part still left.
-                int stat = NativeMethods.Write(_Session, buffer, (uint)buffer.Length, out retCount);
+                // Each pass sends only the part of the buffer still left.
+                byte[] remaining = new byte[leftover];
+                Buffer.BlockCopy(buffer, (int)bytesWritten, remaining, 0, (int)leftover);
+                int stat = NativeMethods.Write(_Session, remaining, (uint)leftover, out retCount);
                 CheckStatus(stat);
 
                 bytesWritten += (int)retCount;
