@@ -87,6 +87,13 @@ namespace Agilent.SS.Framework
             context.SetGrayOut(AxieAwgSettings, "FrequencyRaster", true);
             context.SetGrayOut(AxieAwgSettings, "Ch1OutputMode", !IsDuc);
             context.SetGrayOut(AxieAwgSettings, "Ch2OutputMode", !IsDuc);
+            if (UseSoft12BitDuc)
+            {
+                AxieAwgSettings.Ch1OutputMode = AxieAwgOutputMode.Direct;
+                AxieAwgSettings.Ch2OutputMode = AxieAwgOutputMode.Direct;
+                AxieAwgSettings.Ch1DirectOutputMode = AxieAwgOutputDirectMode.Bits12;
+                AxieAwgSettings.Ch2DirectOutputMode = AxieAwgOutputDirectMode.Bits12;
+            }
             if (AxieAwgSettings.Ch1OutputMode == AxieAwgOutputMode.Interpolated || AxieAwgSettings.Ch2OutputMode == AxieAwgOutputMode.Interpolated)
             {
                 context.SetGrayOut(AxieAwgSettings, "Ch1DirectOutputMode", false);
@@ -327,8 +334,8 @@ namespace Agilent.SS.Framework
             //Soft 12 Bit DUC
             if (UseSoft12BitDuc)
             {
-                // Soft 12-bit DUC needs direct output on both channels; this runs after the raster
-                // clamps, so those clamps were based on the earlier mode.
+                // Soft 12-bit DUC needs direct output on both channels; the modes were already
+                // set before the raster was derived, so the clamps above used direct mode.
                 AxieAwgSettings.Ch1OutputMode = AxieAwgOutputMode.Direct;
                 AxieAwgSettings.Ch2OutputMode = AxieAwgOutputMode.Direct;
                 context.SetReadOnly(AxieAwgSettings, "Ch1OutputMode", true);
