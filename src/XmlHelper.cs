@@ -116,7 +116,7 @@ namespace Agilent.SS.Framework
                 {
                     block[position++] = (byte)'>';
                     if (position >= BlockLength) { position = 0; stream.Write(block, 0, BlockLength); }
-                    string s = element.Value;
+                    string s = element.Value.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
                     WriteString(s, block, ref position);
                     block[position++] = (byte)'<';
                     if (position >= BlockLength) { position = 0; stream.Write(block, 0, BlockLength); }
@@ -132,7 +132,7 @@ namespace Agilent.SS.Framework
                 block[position++] = (byte)'>';
                 if (position >= BlockLength) { position = 0; stream.Write(block, 0, BlockLength); }
                 XElementNode node = element.FirstNode;
-                string s = element.Value;
+                string s = element.Value?.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
 
                 // A non-null element value is written as text instead of the child nodes.
                 if (s != null)
@@ -389,7 +389,7 @@ namespace Agilent.SS.Framework
                     if (value == '/')
                     {
                         value = inputBlock[position++];
-                        if (position >= inputBlock.Length) { return null; }
+                        if (position >= inputBlock.Length && value != '>') { return null; }
                         while (value != '>')
                         {
                             value = inputBlock[position++];
@@ -492,7 +492,7 @@ namespace Agilent.SS.Framework
                     if (value != endElementName[j]) throw new XmlException("Invalid format.");
                 }
                 value = inputBlock[position++];
-                if (position >= inputBlock.Length)
+                if (position >= inputBlock.Length && value != '>')
                 { throw new XmlException("Invalid format."); }
                 if (value != '>') throw new XmlException("Invalid format.");
                 if (i > 0)
@@ -590,7 +590,7 @@ namespace Agilent.SS.Framework
 
         /// <summary>
         /// Reads one name="value" pair and returns the first non-space byte after it. The name ends
-        /// at the last '=' before the closing quote.
+        /// at the last '=' before the opening quote.
         /// </summary>
         private static int AddAttribute(int value, XElementContext element, byte[] inputBlock, ref int position)
         {
@@ -616,7 +616,7 @@ namespace Agilent.SS.Framework
                     else if (indexSecondQuotes < 0)
                         indexSecondQuotes = i;
                 }
-                else if (value == '=')
+                else if (value == '=' && indexFirstQuotes < 0)
                 {
                     indexEqual = i;
                 }
