@@ -37,7 +37,7 @@ namespace Agilent.SS.Framework
             
             List<Type> targetTypes = new List<Type>();
 
-            StringBuilder typeNameString = new StringBuilder(settingsType.Name);
+            StringBuilder typeNameString = new StringBuilder(settingsType.AssemblyQualifiedName);
             foreach (var a in ass)
             {
                 //Settings is polymorphic. 
@@ -53,21 +53,23 @@ namespace Agilent.SS.Framework
                         select t);
                     targetTypes.AddRange(aTypes);
 
-                    // Key is the type name followed by each proxied assembly name, e.g.
-                    // "ArbChannelSettings" + "Asm1"; assemblies without a loader add nothing.
+                    // Key is the assembly-qualified type name followed by each proxied assembly name,
+                    // each preceded by '|'; assemblies without a loader add nothing.
                     string name = loader.Assembly.GetName().Name;
-                    typeNameString.Append(name);
+                    typeNameString.Append('|').Append(name);
                 }
             }
             
             string key = typeNameString.ToString();
             XmlSerializer xs = null;
-            // The dictionary has no lock, so concurrent first calls for the same key could both
-            // add it.
-            if (!dict.TryGetValue(key, out xs))
+            // The dictionary is locked so concurrent first calls for the same key add it once.
+            lock (dict)
             {
-                xs = new XmlSerializer(settingsType, targetTypes.ToArray());
-                dict.Add(key, xs);
+                if (!dict.TryGetValue(key, out xs))
+                {
+                    xs = new XmlSerializer(settingsType, targetTypes.ToArray());
+                    dict.Add(key, xs);
+                }
             }
             return xs;
         }
