@@ -133,6 +133,30 @@ namespace Agilent.SS.Framework.Tests
 
             project.Reset(1);
             Assert.Single(project.Target.Items);
+            var plain = new Project();
+            plain.Reset(1);
+            plain.Reset(1);
+            Assert.Single(plain.Target.Items);
+        }
+
+        [Fact]
+        public void MethodWithOutParameterOfAnOwnTypeIsProxied()
+        {
+            var project = new ArbProject();
+            project.Reset(1);
+            var list = (CarrierList)new AppInterceptor { SettingsProvider = project }.GetProxy(new CarrierList());
+            Carrier added;
+            list.AddCarrier(1.5, out added);
+            Assert.Equal(1.5, added.FrequencyOffset);
+        }
+    }
+
+    /// <summary>Settings whose Add method hands the new carrier back through an out parameter.</summary>
+    public class CarrierList : System.MarshalByRefObject
+    {
+        public virtual void AddCarrier(double offset, out Carrier added)
+        {
+            added = new Carrier { FrequencyOffset = offset };
         }
     }
 }

@@ -92,6 +92,15 @@ namespace Agilent.SS.Framework.Tests
             Assert.True(replay.Activate(other.DefaultContext));
             replay.Method.Invoke(replay.Target, replay.Parameter);
             Assert.Equal("Replayed", ((ArbChannelSettings)other.Target.Items[1]).WaveformSetup.WaveformName);
+
+            // A member of the root settings has a path of one segment.
+            project.Proxy.IsArb = true;
+            bytes = SaveRecallHelper.SaveToBytes("Project", typeof(AppSettings), project.Target,
+                new SerializationSettings { MethodContext = recorded });
+            settings = new SerializationSettings();
+            SaveRecallHelper.RecallFromBytes(typeof(AppSettings), bytes, settings);
+            Assert.True(settings.MethodContext.Activate(other.DefaultContext));
+            Assert.Same(other.Target, settings.MethodContext.Target);
         }
 
         [Fact]

@@ -67,6 +67,9 @@ namespace Agilent.SS.Framework.Tests
                 Assert.Equal(IQTimingSkewPath.BB, sg.IQTimingSkewPath);
                 Assert.Contains(":SOUR:RAD:ARB:IQ:MOD:FILTER:AUTO OFF", server.Received);
                 Assert.Equal("40000000", server.GetValue(":SOUR:RAD:ARB:IQ:MOD:FILTER"));
+                sg.IQOutputFilter = IQOutputFilter.Auto;
+                sg.IQOutputFilter = IQOutputFilter.Auto;
+                Assert.Equal(IQOutputFilter.Auto, sg.IQOutputFilter);
             }
 
             using (var server = Start("M9383B"))

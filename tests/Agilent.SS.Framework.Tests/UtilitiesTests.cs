@@ -30,6 +30,7 @@ namespace Agilent.SS.Framework.Tests
             Assert.False(new Complex(3, 4) < new Complex(0, 5));
             Assert.False(new Complex(3, 4) == new Complex(0, 5));
             Assert.True(new Complex(1, 0) < new Complex(0, 2));
+            Assert.Equal(new Complex(1e-3, 2e-4), Complex.Parse("1e-3+2e-4i", CultureInfo.InvariantCulture));
         }
 
         [Fact]
@@ -75,6 +76,13 @@ namespace Agilent.SS.Framework.Tests
             int x;
             Assert.False(fifo.Read(out x));
             Assert.Equal(0, fifo.Count);
+
+            // A block pushed in front that crosses the start of the array keeps its order.
+            var front = new Fifo<int>();
+            front.Write(Enumerable.Range(0, 10).ToArray());
+            front.Read(new int[5]);
+            front.Push(Enumerable.Range(100, 8).ToArray());
+            Assert.Equal(Enumerable.Range(100, 8).Concat(Enumerable.Range(5, 5)), front.ToArray());
         }
 
         [Fact]

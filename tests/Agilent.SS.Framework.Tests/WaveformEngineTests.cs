@@ -60,6 +60,8 @@ namespace Agilent.SS.Framework.Tests
                     // Through the sample cache (under 16 samples the large form had no room for one).
                     Assert.Equal(Samples[2], w[2]);
                     string file = Path.Combine(this.dir, w.GetType().Name + ".wfm");
+                    // An older, longer file of the same name is replaced whole.
+                    File.WriteAllBytes(file, new byte[64]);
                     w.Export(file);
                     Assert.Equal(0.5, w.PeakValue);
                     Assert.Equal(Math.Sqrt(0.625 / 4) * 2, w.Rms, 12);
@@ -238,6 +240,11 @@ namespace Agilent.SS.Framework.Tests
                     Assert.True(secureItem.Download(sg, downloader));
                     sg.Query("*OPC?"); // the stand-in has handled everything sent before
                     Assert.Equal(SampleBytes, this.server.GetFile("SWFM1:sec"));
+
+                    // With FTP transfer on and no FTP server at the instrument, the download fails.
+                    GlobalSettings.Instance["FtpTransferEnabled"] = true;
+                    try { Assert.False(secureItem.Download(sg, downloader)); }
+                    finally { GlobalSettings.Instance["FtpTransferEnabled"] = false; }
                 }
 
                 GlobalSettings.Instance.AddService(typeof(ExportServiceBase), null);
