@@ -297,7 +297,7 @@ namespace Agilent.SS.Framework
 		protected override void SetItem(int index, NodeInfo item)
 		{
 			NodeInfo prevItem = Items[index];
-			((NodeInfo)prevItem).Parent = null;
+			prevItem.Parent = null;
 			item.Parent = parent;
 			base.SetItem(index, item);
 

@@ -32,13 +32,13 @@ namespace Agilent.SS.Framework
             if (assemblies == null) throw new ArgumentNullException("assemblies");
 
             // The settings type's own assembly is always searched; Union drops duplicates of it.
-            Assembly[] aaa = { settingsType.Assembly };
-            IEnumerable<Assembly> ass = aaa.Union(assemblies);
+            Assembly[] ownAssembly = { settingsType.Assembly };
+            IEnumerable<Assembly> searchedAssemblies = ownAssembly.Union(assemblies);
             
             List<Type> targetTypes = new List<Type>();
 
             StringBuilder typeNameString = new StringBuilder(settingsType.AssemblyQualifiedName);
-            foreach (var a in ass)
+            foreach (var a in searchedAssemblies)
             {
                 //Settings is polymorphic. 
                 //All the types in their assembly are all possible derived type of Settings.
