@@ -50,8 +50,7 @@ namespace Agilent.SS.Framework
             }
             else
             {
-                // A type not listed below keeps default(TProperty), so unsupported types are reset
-                // to their default rather than left unchanged.
+                // A type not listed below leaves the property unchanged.
                 object value = default(TProperty);
 
                 try
@@ -119,9 +118,13 @@ namespace Agilent.SS.Framework
                         // types above.
                         value = DateTime.Parse(text, System.Globalization.CultureInfo.InvariantCulture);
                     }
+                    else
+                    {
+                        return;
+                    }
 
                     // Any exception from parsing, casting or a null setter is swallowed, leaving
-                    // the property unchanged except in the unsupported-type case.
+                    // the property unchanged.
                     this.setDelegate((T)target, (TProperty)value);
                 }
                 catch

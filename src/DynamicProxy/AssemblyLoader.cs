@@ -255,6 +255,9 @@ namespace Agilent.SS.Framework.DynamicProxy
                 codeProperty.Name = propInfo.Name;
                 codeProperty.Type = new CodeTypeReference(propInfo.PropertyType);
                 codeProperty.Attributes = MemberAttributes.Public | MemberAttributes.Override;
+                // An indexer keeps its index parameters, so it is emitted as this[...].
+                foreach (var indexParameter in propInfo.GetIndexParameters())
+                    codeProperty.Parameters.Add(new CodeParameterDeclarationExpression(indexParameter.ParameterType, indexParameter.Name));
                 // Add throws on a duplicate property name, such as an indexer overloaded by
                 // parameter type or a property hidden with new.
                 dictPropInfo.Add(propInfo.Name, codeProperty);
@@ -626,9 +629,9 @@ namespace Agilent.SS.Framework.DynamicProxy
                         InvokeInterceptorMethod(beforeMethods, methodCtxField, codePropertyStatements);
 
                         if (replaceMethods.Count == 0)
-                            InvokeTargetMethodInPropertySet(propName, codePropertyStatements);
+                            InvokeTargetMethodInPropertySet(codeProperty, codePropertyStatements);
                         else
-                            InvokeReplaceMethodInPropertySet(item, propName, replaceMethods, methodCtxField, codePropertyStatements);
+                            InvokeReplaceMethodInPropertySet(item, codeProperty, replaceMethods, methodCtxField, codePropertyStatements);
 
                         InvokeInterceptorMethod(afterMethods, methodCtxField, codePropertyStatements);
 
@@ -650,7 +653,7 @@ namespace Agilent.SS.Framework.DynamicProxy
                         // them.
                         if (item.ReturnType.IsValueType || item.ReturnType == typeof(string))
                         {
-                            InvokeTargetMethodInPropertyGet(propName, codePropertyStatements);
+                            InvokeTargetMethodInPropertyGet(codeProperty, codePropertyStatements);
                         }
                         else
                         {
@@ -659,9 +662,9 @@ namespace Agilent.SS.Framework.DynamicProxy
                             InvokeInterceptorMethod(beforeMethods, methodCtxField, codePropertyStatements);
 
                             if (replaceMethods.Count == 0)
-                                InvokeTargetMethodInPropertyGet(propName, codePropertyStatements);
+                                InvokeTargetMethodInPropertyGet(codeProperty, codePropertyStatements);
                             else
-                                InvokeReplaceMethodInPropertyGet(item, propName, replaceMethods, methodCtxField, codePropertyStatements);
+                                InvokeReplaceMethodInPropertyGet(item, codeProperty, replaceMethods, methodCtxField, codePropertyStatements);
 
                             
 
@@ -802,7 +805,7 @@ namespace Agilent.SS.Framework.DynamicProxy
             }
         }
 
-        private void InvokeReplaceMethodInPropertySet(MethodInfo item, string propertyName, List<MethodInfo> listReplace, CodeMemberField methodContextField, CodeStatementCollection statements)
+        private void InvokeReplaceMethodInPropertySet(MethodInfo item, CodeMemberProperty property, List<MethodInfo> listReplace, CodeMemberField methodContextField, CodeStatementCollection statements)
         {
             if (methodContextField == null) return;
 
@@ -815,11 +818,11 @@ namespace Agilent.SS.Framework.DynamicProxy
 
             codeConditionStatement.TrueStatements.Add(new CodeExpressionStatement(interceptorMethodInvoke));
 
-            codeConditionStatement.FalseStatements.Add(new CodeAssignStatement(new CodePropertyReferenceExpression(new CodeBaseReferenceExpression(), propertyName), new CodePropertySetValueReferenceExpression()));
+            codeConditionStatement.FalseStatements.Add(new CodeAssignStatement(PropertyReference(new CodeBaseReferenceExpression(), property), new CodePropertySetValueReferenceExpression()));
             statements.Add(codeConditionStatement);
         }
 
-        private void InvokeReplaceMethodInPropertyGet(MethodInfo item, string propertyName, List<MethodInfo> listReplace, CodeMemberField methodContextField, CodeStatementCollection statements)
+        private void InvokeReplaceMethodInPropertyGet(MethodInfo item, CodeMemberProperty property, List<MethodInfo> listReplace, CodeMemberField methodContextField, CodeStatementCollection statements)
         {
             if (methodContextField == null) return;
 
@@ -832,7 +835,7 @@ namespace Agilent.SS.Framework.DynamicProxy
 
             codeConditionStatement.TrueStatements.Add(new CodeAssignStatement(new CodeVariableReferenceExpression("result"), new CodeCastExpression(item.ReturnType, interceptorMethodInvoke)));
 
-            codeConditionStatement.FalseStatements.Add(new CodeAssignStatement(new CodeVariableReferenceExpression("result"), new CodePropertyReferenceExpression(new CodeBaseReferenceExpression(), propertyName)));
+            codeConditionStatement.FalseStatements.Add(new CodeAssignStatement(new CodeVariableReferenceExpression("result"), PropertyReference(new CodeBaseReferenceExpression(), property)));
             statements.Add(codeConditionStatement);
         }
 
@@ -877,24 +880,34 @@ namespace Agilent.SS.Framework.DynamicProxy
                 statements.Add(codeConditionStatement);
             }
         }
-        private void InvokeTargetMethodInPropertySet(string propertyName, System.CodeDom.CodeStatementCollection propertyStatements)
+        private void InvokeTargetMethodInPropertySet(CodeMemberProperty property, System.CodeDom.CodeStatementCollection propertyStatements)
         {
             CodeConditionStatement codeConditionStatement = new CodeConditionStatement(new CodeBinaryOperatorExpression(new CodeVariableReferenceExpression(this.targetFieldName), CodeBinaryOperatorType.IdentityInequality, new CodePrimitiveExpression(null)));
 
-            codeConditionStatement.TrueStatements.Add(new CodeAssignStatement(new CodePropertyReferenceExpression(new CodeVariableReferenceExpression(this.targetFieldName), propertyName), new CodePropertySetValueReferenceExpression()));
+            codeConditionStatement.TrueStatements.Add(new CodeAssignStatement(PropertyReference(new CodeVariableReferenceExpression(this.targetFieldName), property), new CodePropertySetValueReferenceExpression()));
 
-            codeConditionStatement.FalseStatements.Add(new CodeAssignStatement(new CodePropertyReferenceExpression(new CodeBaseReferenceExpression(), propertyName), new CodePropertySetValueReferenceExpression()));
+            codeConditionStatement.FalseStatements.Add(new CodeAssignStatement(PropertyReference(new CodeBaseReferenceExpression(), property), new CodePropertySetValueReferenceExpression()));
             propertyStatements.Add(codeConditionStatement);
         }
 
-        private void InvokeTargetMethodInPropertyGet(string propertyName, System.CodeDom.CodeStatementCollection propertyStatements)
+        private void InvokeTargetMethodInPropertyGet(CodeMemberProperty property, System.CodeDom.CodeStatementCollection propertyStatements)
         {
             CodeConditionStatement codeConditionStatement = new CodeConditionStatement(new CodeBinaryOperatorExpression(new CodeVariableReferenceExpression(this.targetFieldName), CodeBinaryOperatorType.IdentityInequality, new CodePrimitiveExpression(null)));
 
-            codeConditionStatement.TrueStatements.Add(new CodeAssignStatement(new CodeVariableReferenceExpression("result"), new CodePropertyReferenceExpression(new CodeVariableReferenceExpression(this.targetFieldName), propertyName)));
+            codeConditionStatement.TrueStatements.Add(new CodeAssignStatement(new CodeVariableReferenceExpression("result"), PropertyReference(new CodeVariableReferenceExpression(this.targetFieldName), property)));
 
-            codeConditionStatement.FalseStatements.Add(new CodeAssignStatement(new CodeVariableReferenceExpression("result"), new CodePropertyReferenceExpression(new CodeBaseReferenceExpression(), propertyName)));
+            codeConditionStatement.FalseStatements.Add(new CodeAssignStatement(new CodeVariableReferenceExpression("result"), PropertyReference(new CodeBaseReferenceExpression(), property)));
             propertyStatements.Add(codeConditionStatement);
+        }
+
+        private static CodeExpression PropertyReference(CodeExpression target, CodeMemberProperty property)
+        {
+            if (property.Parameters.Count == 0)
+                return new CodePropertyReferenceExpression(target, property.Name);
+            var indexer = new CodeIndexerExpression(target);
+            foreach (CodeParameterDeclarationExpression parameter in property.Parameters)
+                indexer.Indices.Add(new CodeArgumentReferenceExpression(parameter.Name));
+            return indexer;
         }
 
         private void InvokeInterceptorMethod(List<MethodInfo> list, CodeMemberField methodContextField, CodeStatementCollection statements)

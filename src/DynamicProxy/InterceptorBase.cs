@@ -71,7 +71,8 @@ namespace Agilent.SS.Framework.DynamicProxy
             // before PostInvoke runs.
             if (prox == null && list == null)
             {
-                context.Method.Invoke(context.Target, new object[] { context.Parameter[0] });
+                // The whole parameter list goes on, so an indexer setter gets its index too.
+                context.Method.Invoke(context.Target, context.Parameter);
                 this.PostInvoke(context);
             }
             else if ((array = context.Parameter[0] as Array) != null)

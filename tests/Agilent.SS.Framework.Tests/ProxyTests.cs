@@ -99,6 +99,10 @@ namespace Agilent.SS.Framework.Tests
             length.StringToValue(setup, "2048");
             Assert.Equal(2048L, setup.WaveformLength);
             Assert.Equal("2048", length.ValueToString(setup));
+            // Text for a struct type the invoker can't parse leaves the value as it was.
+            var timed = new Timed { Span = System.TimeSpan.FromSeconds(5) };
+            ReflectionCache.GetPropertyItem(typeof(Timed), "Span").StringToValue(timed, "00:00:07");
+            Assert.Equal(System.TimeSpan.FromSeconds(5), timed.Span);
 
             var add = ReflectionCache.GetMethodItem(typeof(WaveformSetup), "AddCarrier", new[] { typeof(System.Type) });
             Assert.Equal(0, add.Invoke(setup, typeof(Carrier)));
@@ -149,6 +153,33 @@ namespace Agilent.SS.Framework.Tests
             list.AddCarrier(1.5, out added);
             Assert.Equal(1.5, added.FrequencyOffset);
         }
+
+        [Fact]
+        public void IndexerOfASettingsTypeIsProxied()
+        {
+            var project = new ArbProject();
+            project.Reset(1);
+            var bank = (MarkerBank)new AppInterceptor { SettingsProvider = project }.GetProxy(new MarkerBank());
+            bank[2] = 5;
+            Assert.Equal(5, bank[2]);
+        }
+    }
+
+    /// <summary>Settings reached through a virtual indexer.</summary>
+    public class MarkerBank : System.MarshalByRefObject
+    {
+        private readonly int[] levels = new int[4];
+
+        public virtual int this[int index]
+        {
+            get { return levels[index]; }
+            set { levels[index] = value; }
+        }
+    }
+
+    public class Timed
+    {
+        public System.TimeSpan Span { get; set; }
     }
 
     /// <summary>Settings whose Add method hands the new carrier back through an out parameter.</summary>
