@@ -205,7 +205,7 @@ namespace Agilent.SS.Framework.Engine
 					// Export waveform
 					long length = this.Length;
 					double scale = this.ExtraScaling / this.PeakValue;
-					byte[] byteSegment = new byte[Math.Min((int)(length << 2), 84984)];
+					byte[] byteSegment = new byte[(int)Math.Min(length << 2, 84984)];
 					Complex[] data = new Complex[byteSegment.Length / 4];
 
 					using (FileStream waveFile = IO.File.Create(this.OutputFileName))
@@ -234,7 +234,7 @@ namespace Agilent.SS.Framework.Engine
 				{
 					// Export Marker
 					long length = this.Length;
-					byte[] byteSegment = new byte[Math.Min((int)(length << 2), 84984)];
+					byte[] byteSegment = new byte[(int)Math.Min(length << 2, 84984)];
 					using (FileStream markerFile = IO.File.Create(this.OutputMarkerFileName))
 					{
 						long offset = 0;
@@ -256,7 +256,7 @@ namespace Agilent.SS.Framework.Engine
 			double peakValue = 0;
 			double power = 0;
 			long length = this.Length;
-			Complex[] data = new Complex[Math.Min((int)length, 5311)];
+			Complex[] data = new Complex[(int)Math.Min(length, 5311)];
 			long offset = 0;
 
 			do
@@ -301,7 +301,7 @@ namespace Agilent.SS.Framework.Engine
 		{
 			double peakValue = 0;
 			long length = this.Length;
-			Complex[] data = new Complex[Math.Min((int)length, 5311)];
+			Complex[] data = new Complex[(int)Math.Min(length, 5311)];
 			long offset = 0;
 
 			do
@@ -338,7 +338,7 @@ namespace Agilent.SS.Framework.Engine
 		{
 			double power = 0;
 			long length = this.Length;
-			Complex[] data = new Complex[Math.Min((int)length, 5311)];
+			Complex[] data = new Complex[(int)Math.Min(length, 5311)];
 			long offset = 0;
 
 			do

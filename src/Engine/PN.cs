@@ -216,6 +216,7 @@ namespace Agilent.SS.Framework.Engine
         private void init(int n, int[] userSeed, int[] feedbackTaps, int shift)
         {
             int minSeed, i;
+            m_shift = shift;
             // A seed shorter than n is replaced by n copies of 1 if its first element is 1,
             // otherwise by n zeros. An empty seed throws here because element 0 is read.
             if (userSeed.Length < n)
@@ -261,9 +262,9 @@ namespace Agilent.SS.Framework.Engine
 
             int n = m_seed.Length;
 
-            // Output shorter than the register goes through the buffered path, because the
-            // in-place path writes the seed into the first n slots.
-            if (sequence.Length < n)
+            // Output shorter than the register plus the shift goes through the buffered path,
+            // because the in-place path writes the seed and the shift steps into the array.
+            if (sequence.Length < n + m_shift)
             {
                 Generate2(sequence);
                 return;
@@ -276,8 +277,8 @@ namespace Agilent.SS.Framework.Engine
             int tapIndex;
             if (m_shift > 0)
             {
-                // Writes the extra steps into sequence itself, so when m_shift exceeds
-                // sequence.Length minus n this runs past the end of the array.
+                // Writes the extra steps into sequence itself, which the check above leaves room
+                // for.
                 for (ix = n; ix < n + m_shift; ix++)
                 {
                     xor = 0;

@@ -230,6 +230,7 @@ namespace Agilent.SS.Framework.Engine
 						New++;
 					}
 				}
+				if (New <= 0) New = 1;
 				rms = Math.Sqrt(D / New);
 			}
 			else

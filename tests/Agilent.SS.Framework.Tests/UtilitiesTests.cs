@@ -47,6 +47,10 @@ namespace Agilent.SS.Framework.Tests
             // A register with inv set inverts a run shorter than its length too.
             Assert.Equal(new PN(15).Generate(200).Take(10).ToArray(), new PN(15).Generate(10).ToArray());
 
+            // A shift given to the constructor advances the start, also past the output length.
+            Assert.Equal(bits.Skip(3).Take(20), new PN(9, 3).Generate(20).ToArray());
+            Assert.Equal(bits.Skip(30).Take(20), new PN(9, 30).Generate(20).ToArray());
+
             // The truncated form repeats its first 10 bits: 1111111110 1111111110 ...
             var truncated = new DataSourceTruncatedPN(9, true, 10);
             Assert.Equal(new byte[] { 0xFF, 0xBF, 0xEF, 0xFB, 0xFE }, truncated.GetByte(5).ToArray());

@@ -79,6 +79,8 @@ namespace Agilent.SS.Framework.Tests
                 Assert.Equal(new byte[] { 0, 1, 4, 0 }, File.ReadAllBytes(w.OutputMarkerFileName));
                 // RMS of the samples with marker 1 set: only (0, -0.5).
                 Assert.Equal(0.5 * 2, w.CalculateRms(0), 12);
+                // Marker 2 is set on no sample: no power, not NaN.
+                Assert.Equal(0.0, w.CalculateRms(1));
             }
         }
 
