@@ -26,13 +26,14 @@ namespace Agilent.SS.Framework
         #region Public Functions
 
         /// <summary>
-        /// This overload leaves the limits, accuracies and steppers unset, so ConvertFrom,
-        /// ConvertTo and GetAccuracy would dereference null limits.
+        /// This overload has no range, so it leaves the limits and steppers unset, and percent or
+        /// dB conversions in ConvertFrom and ConvertTo would dereference null limits.
         /// </summary>
         public MarkerLimitDataElement(double defaultValue, Accuracy percentAccuracy, Accuracy dBAccuracy)
             : base(defaultValue, MarkerLimitUnitsEnum.Integer, new FixedAccuracy(0))
         {
-
+            m_percentAccuracy = percentAccuracy;
+            m_dBAccuracy = dBAccuracy;
         }
 
        

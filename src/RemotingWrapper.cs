@@ -175,9 +175,7 @@ namespace Agilent.SS.Framework
                 if (property == null) return;
 
                 int intIndex = Function.ToInt32(index, 0);
-                // newValue is passed here as it is; unlike the plain-property branch it is not
-                // unwrapped.
-                property.SetValue(realInstance, newValue, new object[] { intIndex });
+                property.SetValue(realInstance, newValue is RemotingWrapper ? ((RemotingWrapper)newValue).Value : newValue, new object[] { intIndex });
             }
             else
             {

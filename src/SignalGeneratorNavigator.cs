@@ -111,7 +111,7 @@ namespace Agilent.SS.Framework
         /// The carrier and noise bandwidths are in hertz, so 1.0 is 1 Hz, not 1 MHz.
         /// </summary>
         private double carrierBandwidth = 1.0;
-        private double noiseBandFactor;
+        private double noiseBandFactor = 1.0;
         private double noiseBandwidth = 1.0;
 
         /// <summary>

@@ -1199,13 +1199,13 @@ namespace Agilent.SS.Framework
                 if (arrayIndex >= array.Length)
                     throw new ArgumentOutOfRangeException("arrayIndex");
 
-                XElement element = this.parent.FirstNode as XElement;
+                XElement element = this.parent.Elements().FirstOrDefault();
                 // Copying stops at the array end without error, so any extra children are silently
                 // dropped.
                 for (int idx = arrayIndex; idx < array.Length; idx++) {
                     if (element != null) {
                         array[idx] = element;
-                        element = element.NextNode as XElement;
+                        element = element.ElementsAfterSelf().FirstOrDefault();
                     }
                     else {
                         break;
@@ -1216,12 +1216,11 @@ namespace Agilent.SS.Framework
             public int Count
             {
                 get {
-                    // Counting stops at the first non-element node, so Count can be lower than the
-                    // number of Elements() when text or comments are mixed in.
-                    XElement element = this.parent.FirstNode as XElement;
+                    // Text and comment nodes between the elements are skipped, as in Elements().
+                    XElement element = this.parent.Elements().FirstOrDefault();
                     int count = 0;
                     while (element != null) {
-                        element = element.NextNode as XElement;
+                        element = element.ElementsAfterSelf().FirstOrDefault();
                         count++;
                     }
                     return count;
@@ -1256,8 +1255,7 @@ namespace Agilent.SS.Framework
                 int index = -1;
                 int count = 0;
 
-                // The loop goes over Elements(), which skips non-element nodes, so IndexOf may not
-                // match what the indexer returns.
+                // The loop goes over Elements(), which skips non-element nodes, as the indexer does.
                 foreach (XElement xe in this.parent.Elements())
                 {
                     if (item == xe)
@@ -1299,11 +1297,11 @@ namespace Agilent.SS.Framework
                     if (index < 0)
                         return null;
 
-                    XElement element = this.parent.FirstNode as XElement;
+                    XElement element = this.parent.Elements().FirstOrDefault();
                     int count = 0;
                     while (element != null && count < index)
                     {
-                        element = element.NextNode as XElement;
+                        element = element.ElementsAfterSelf().FirstOrDefault();
                         count++;
                     }
 

@@ -49,7 +49,8 @@ namespace Agilent.SS.Framework.Scpi
                 if ((Attribute.Option & ScpiNameOption.DefaultEnabled) == ScpiNameOption.DefaultEnabled)
                 {
                     // The limits are the full int range, so the command accepts any value that
-                    // fits in an int when the range element is built here.
+                    // fits in an int when the range element is built here, unless a plain property
+                    // declares its own range.
                     NumericConstraint constraintMin = new NumericConstraint((double)forceMin);
                     NumericConstraint constraintMax = new NumericConstraint((double)forceMax);
                     object defaultValue = null;
@@ -97,9 +98,8 @@ namespace Agilent.SS.Framework.Scpi
                         {
                             ScpiQueryRangeAttribute queryRange = pi.CustomAttribute<ScpiQueryRangeAttribute>();
 
-                            // The range attribute read above is not passed on; the limits are
-                            // always the full int range.
-                            DataElement = CreateDataElement(pi.PropertyType, defaultValue, constraintMin, constraintMax);
+                            // A declared range replaces the full int range.
+                            DataElement = CreateDataElement(pi.PropertyType, defaultValue, queryRange != null ? new NumericConstraint(queryRange.MinValue) : constraintMin, queryRange != null ? new NumericConstraint(queryRange.MaxValue) : constraintMax);
                         }
                         else
                             DataElement = CreateDataElement(pi.PropertyType, defaultValue);

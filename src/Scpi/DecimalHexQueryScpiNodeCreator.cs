@@ -92,9 +92,8 @@ namespace Agilent.SS.Framework.Scpi
                         if ((Attribute.Option & ScpiNameOption.RangeQueryEnabled) == ScpiNameOption.RangeQueryEnabled)
                         {
                             ScpiQueryRangeAttribute v = pi.CustomAttribute<ScpiQueryRangeAttribute>();
-                            // These are the fixed int bounds; the attribute read just above does
-                            // not feed into the constraints.
-                            DataElement = this.CreateDataElement(pi.PropertyType, value, min, max);
+                            // A declared range replaces the fixed int bounds.
+                            DataElement = this.CreateDataElement(pi.PropertyType, value, v != null ? new NumericConstraint(v.MinValue) : min, v != null ? new NumericConstraint(v.MaxValue) : max);
                         }
                         else
                             DataElement = this.CreateDataElement(pi.PropertyType, value);

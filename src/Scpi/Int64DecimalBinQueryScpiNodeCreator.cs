@@ -114,7 +114,7 @@ namespace Agilent.SS.Framework.Scpi
                             // 获取查询范围
                             ScpiQueryRangeAttribute queryRangeAttribute = localPropertyInfo.CustomAttribute<ScpiQueryRangeAttribute>();
 
-                            this.DataElement = CreateDataElement(localPropertyInfo.PropertyType, defaultValue, minValue, maxValue);
+                            this.DataElement = CreateDataElement(localPropertyInfo.PropertyType, defaultValue, queryRangeAttribute != null ? new NumericConstraint(queryRangeAttribute.MinValue) : minValue, queryRangeAttribute != null ? new NumericConstraint(queryRangeAttribute.MaxValue) : maxValue);
                         }
                         else
                         {

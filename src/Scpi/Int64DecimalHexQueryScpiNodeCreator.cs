@@ -55,8 +55,8 @@ namespace Agilent.SS.Framework.Scpi
                 // This fixes issue where dataelement has default value, its range results in return value has decimal for hex inputs, like #H1FF
                 if ((Attribute.Option & ScpiNameOption.DefaultEnabled) == ScpiNameOption.DefaultEnabled)
                 {
-                    // These limits apply whenever the range element is built here, whatever range
-                    // a property declares.
+                    // These limits apply when the range element is built here, unless a plain
+                    // property declares its own range.
                     NumericConstraint constraintMin = new NumericConstraint((double)forceMin);
                     NumericConstraint constraintMax = new NumericConstraint((double)forceMax);
                     object defaultValue = null;
@@ -104,9 +104,8 @@ namespace Agilent.SS.Framework.Scpi
                         {
                             ScpiQueryRangeAttribute queryRange = pi.CustomAttribute<ScpiQueryRangeAttribute>();
 
-                            // The range attribute read above is not passed on; the limits are
-                            // always the ±2^52 pair.
-                            DataElement = CreateDataElement(pi.PropertyType, defaultValue, constraintMin, constraintMax);
+                            // A declared range replaces the ±2^52 pair.
+                            DataElement = CreateDataElement(pi.PropertyType, defaultValue, queryRange != null ? new NumericConstraint(queryRange.MinValue) : constraintMin, queryRange != null ? new NumericConstraint(queryRange.MaxValue) : constraintMax);
                         }
                         else
                             DataElement = CreateDataElement(pi.PropertyType, defaultValue);

@@ -127,6 +127,8 @@ namespace Agilent.SS.Framework.Tests
             var limit = new MarkerLimitDataElement(0, new FixedAccuracy(1), new FixedAccuracy(2), 0, 200);
             Assert.Equal(100.0, limit.ConvertFrom(50, MarkerLimitUnitsEnum.Percentage));
             Assert.Equal(0, limit.ConvertTo(100, MarkerLimitUnitsEnum.dB), 9);
+            var dB = new FixedAccuracy(2);
+            Assert.Same(dB, new MarkerLimitDataElement(0, new FixedAccuracy(1), dB).GetAccuracy(MarkerLimitUnitsEnum.dB));
         }
 
         [Fact]

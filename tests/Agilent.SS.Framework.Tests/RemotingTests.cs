@@ -67,6 +67,8 @@ namespace Agilent.SS.Framework.Tests
             Assert.Equal(0, wrapper.Invoke("AddCarrier", typeof(Carrier)));
             wrapper.SetProperty("Carrier[0].FrequencyOffset", 1e6);
             Assert.Equal(1e6, wrapper.GetProperty("Carrier[0].FrequencyOffset"));
+            wrapper.SetProperty("Carrier[0]", loader.Wrap(new Carrier { FrequencyOffset = 2e6 }));
+            Assert.Equal(2e6, wrapper.GetProperty("Carrier[0].FrequencyOffset"));
             Assert.Equal("RemotingTests", loader.AppDomain.FriendlyName);
 
             var local = new WaveformSetup();

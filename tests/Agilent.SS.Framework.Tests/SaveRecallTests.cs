@@ -162,6 +162,9 @@ namespace Agilent.SS.Framework.Tests
             Assert.Equal("y", root.FindSubElement("B 2").Value);
             Assert.Equal("x", root.FindSubElement(1).Value);
             Assert.Equal(4, root.Children().Count);
+            var mixed = XElement.Parse("<r><!-- c -->x<A/>y<B/></r>").Children();
+            Assert.Equal(2, mixed.Count);
+            Assert.Equal("B", mixed[1].Name.LocalName);
             root.FindOrCreateSubElement("D", "E").SetTypeId("Int32");
             Assert.Equal("Int32", root.Element("D").Element("E").GetTypeId());
             root.SetAttribute("v", "1");

@@ -191,6 +191,7 @@ namespace Agilent.SS.Framework.Tests
         public void Navigator_KeepsItsValuesThroughTheSignalGeneratorMembersWithoutInstrument()
         {
             SignalGenerator sg = new SignalGeneratorNavigator();
+            Assert.Equal(1.0, sg.NoiseBandFactor);
             sg.BasebandChannelAssignment = "2";
             sg.RelativeAmplitude = "-20";
             sg.ExternalPolarity = Polarity.Positive;
