@@ -177,6 +177,7 @@ namespace Agilent.SS.Framework.Tests
         }
     }
 
+    /// <summary>Settings with a struct type the string invoker has no parser for.</summary>
     public class Timed
     {
         public System.TimeSpan Span { get; set; }
